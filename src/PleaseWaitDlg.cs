@@ -90,7 +90,7 @@ namespace RenreVex
 
             switch (type)
             {
-                case SandRResItemType.searched:
+                case SandRResItemType.found:
                     m_ProgressLabel.Text = String.Format(Properties.Resources.STR_PLEASEWAIT_SEARCH_FMT, max);
                     break;
                 case SandRResItemType.replaced:

@@ -344,15 +344,16 @@ namespace RenreVex {
 					// Stops at the first match with fewer than the five expected groups; rules
 					// already parsed are still returned.
 					if (gs.Count < 5) break;
-					// New FindWhat and ReplaceWith start with Interpret equal to the raw text;
-					// InterpretAs must be called before matching or replacing with plain or
-					// wildcard rules.
 					rule.Target = new FindWhat(gs[1].Value);
 					rule.Value = new ReplaceWith(gs[2].Value);
 					// A non-numeric or negative SFOR or OTHR value throws here and aborts the
 					// whole parse, not just this rule.
 					rule.SearchType = (SearchForMask) Convert.ToUInt64(gs[3].Value);
 					rule.OtherOptions = (OtherOptMask) Convert.ToUInt64(gs[4].Value);
+					// Interpreted once OTHR has set the matching type, so a loaded plain or
+					// wildcard rule means what it meant when saved.
+					rule.Target.InterpretAs(rule.UseAdvIdx);
+					rule.Value.InterpretAs(rule.UseAdvIdx);
 					xmls.Add(rule);
 				}
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
-using excel = Excel;
+using excel = Microsoft.Office.Interop.Excel;
 
 using PelriRia.Licensing;
 
@@ -445,7 +445,7 @@ namespace RenreVex
 				// the controls.
 				if (lic == null)
 					throw new WOLicenseException();
-				bool expired = lic.LicenseType == LicenseType.TRIAL;
+				bool expired = lic.LicenseType == LicenseType.Trial;
 				using(PleaseWaitDlg progress = new PleaseWaitDlg())
 				{
 					progress.Show(this, PleaseWaitDlg.ProcessType.replace);
@@ -461,9 +461,9 @@ namespace RenreVex
 						{
 							if (m_engine.SyncEvents.StopEvent.WaitOne(0, false))
 								break;
-							// Trial limit: when the licence is TRIAL the warning is shown before
+							// Trial limit: when the licence is Trial the warning is shown before
 							// item 1 and again every 10 processed items, with the licence re-read
-							// each time. If it is still TRIAL once 10 or more are done, the loop
+							// each time. If it is still Trial once 10 or more are done, the loop
 							// stops and Check All, Uncheck All and Replace stay disabled. For
 							// example, with 25 checked items only items 1 to 10 are replaced.
 							if (expired && processed % 10 == 0)
@@ -472,7 +472,7 @@ namespace RenreVex
 								lic = Connect.GetLicense();
 								if (lic == null)
 									throw new WOLicenseException();
-								expired = lic.LicenseType == LicenseType.TRIAL;
+								expired = lic.LicenseType == LicenseType.Trial;
 								// forbid replacements if expired
 								if (expired && 10 <= processed)
 								{
@@ -499,6 +499,8 @@ namespace RenreVex
 								{
 									item.SubItems[4].Text = RenreVex.Properties.Resources.STR_STATUS_REPLACED;
 									item.ImageIndex = IMGIDX_REPLACED;
+									// Tells Connect to save the books it closes after this run.
+									Connect.RenamedBooks.UpdateOccurs = true;
 								}
 								tag.Replaced = true;
 								// set_ico is false here, so the REPLACED or FAILED icon set above

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Microsoft.Win32;
+using PelriRia.Licensing;
+using Excel = Microsoft.Office.Interop.Excel;
+using M = RenreVex.Rule.SearchForMask;
+
+namespace RenreVex.Tests
+{
+    public class EngineTests
+    {
+        public EngineTests()
+        {
+            TestBooks.CloseForms();
+        }
+
+        // "zap" once in every kind the search looks at. A1 shows "zap" but its formula lacks it;
+        // A2's formula holds it but it shows 3.
+        const string ALL_KINDS = @"
+<Sheet Name='Data' OnEntry='zap_macro'>
+  <Cell Ref='A1' Formula='=""za""&amp;""p""' Text='zap'/>
+  <Cell Ref='A2' Formula='=LEN(""zap"")' Number='3'/>
+  <Comment Ref='A1' Text='zap note'/>
+  <Hyperlink Ref='A2' Address='http://zap.example/'/>
+  <Shape Name='Box 1' Text='zap shape'/>
+  <PageSetup><CenterHeader>zap head</CenterHeader><CenterFooter>zap foot</CenterFooter></PageSetup>
+</Sheet>
+<BuiltinProperty Name='Title' Value='zap title'/>
+<CustomProperty Name='Client' Value='zap inc'/>
+<Link Source='C:\zap\other.xls'/>";
+
+        static Rule MakeRule(string find, string repl, Rule.UseAdv adv, M mask, bool match_case = false, bool whole = false)
+        {
+            // As the rule dialog's SaveRule builds a rule.
+            Rule rule = new Rule();
+            rule.SearchType = mask;
+            rule.MatchCase = match_case;
+            rule.MatchWholeWord = whole;
+            rule.UseAdvIdx = (int)adv;
+            rule.Target = new Rule.FindWhat(find);
+            rule.Value = new Rule.ReplaceWith(repl);
+            rule.Target.InterpretAs(rule.UseAdvIdx);
+            rule.Value.InterpretAs(rule.UseAdvIdx);
+            return rule;
+        }
+
+        /// <summary>A whole-book source as the wizard makes it on OK.</summary>
+        static List<SrcToProcess> WholeBook(Excel.Workbook book, bool search_only)
+        {
+            SrcToProcess src = new SrcToProcess(search_only, book, true);
+            foreach (Excel.Worksheet sheet in book.Sheets)
+                src.AddRangeOnSheet(sheet, sheet.UsedRange);
+            return new List<SrcToProcess> { src };
+        }
+
+        static List<IFound> Search(Excel.Workbook book, RulesManager rules)
+        {
+            SandREngine engine = new SandREngine(book.Application, new SyncEvents());
+            engine.MakeSearcher(WholeBook(book, true), rules).DoIt();
+            return new List<IFound>(engine.FoundItems.Summary);
+        }
+
+        static readonly KeyValuePair<M, Type>[] s_kinds =
+        {
+            new KeyValuePair<M, Type>(M.cells_formulas, typeof(FoundCell)),
+            new KeyValuePair<M, Type>(M.cells_values, typeof(FoundCell)),
+            new KeyValuePair<M, Type>(M.comments, typeof(FoundComment)),
+            new KeyValuePair<M, Type>(M.hyperlinks, typeof(FoundHyperlink)),
+            new KeyValuePair<M, Type>(M.shapes, typeof(FoundShape)),
+            new KeyValuePair<M, Type>(M.headers, typeof(FoundHeader)),
+            new KeyValuePair<M, Type>(M.footers, typeof(FoundFooter)),
+            new KeyValuePair<M, Type>(M.worksheet, typeof(FoundWorksheet)),
+            new KeyValuePair<M, Type>(M.builtin_prop, typeof(FoundBuiltinProp)),
+            new KeyValuePair<M, Type>(M.custom_prop, typeof(FoundCustomProp)),
+            new KeyValuePair<M, Type>(M.links, typeof(FoundLink)),
+        };
+
+        [Fact]
+        public void SearchFindsEachSelectedKindAndNoOther()
+        {
+            Excel.Application app = new Excel.Application();
+            Excel.Workbook book = TestBooks.Open(app, TestBooks.NewFolder(), "kinds.xml", ALL_KINDS);
+
+            // Every kind alone: one item of that kind and nothing else.
+            foreach (KeyValuePair<M, Type> kind in s_kinds)
+            {
+                RulesManager rules = new RulesManager();
+                rules.Rules.Add(MakeRule("zap", "", Rule.UseAdv.none, kind.Key));
+                List<IFound> found = Search(book, rules);
+                Assert.True(found.Count == 1, kind.Key + ": " + string.Join(", ", found.Select(f => f.GetType().Name + " " + f.PropLocation)));
+                Assert.IsType(kind.Value, found[0]);
+            }
+            // The two cell kinds read different things: the formula finds A2, the value A1.
+            Assert.EndsWith("!$A$2", Search(book, Rules(MakeRule("zap", "", Rule.UseAdv.none, M.cells_formulas)))[0].PropLocation);
+            Assert.EndsWith("!$A$1", Search(book, Rules(MakeRule("zap", "", Rule.UseAdv.none, M.cells_values)))[0].PropLocation);
+        }
+
+        static RulesManager Rules(params Rule[] rules)
+        {
+            RulesManager mgr = new RulesManager();
+            mgr.Rules.AddRange(rules);
+            return mgr;
+        }
+
+        [Fact]
+        public void RuleModesMatchAndReplaceTheSameAfterSaveAndLoad()
+        {
+            Excel.Application app = new Excel.Application();
+            string dir = TestBooks.NewFolder();
+            Excel.Workbook book = TestBooks.Open(app, dir, "modes.xml", @"<Sheet Name='S'>
+  <Cell Ref='A1' Text='a.b'/><Cell Ref='A2' Text='axb'/><Cell Ref='A3' Text='Cat 12'/>
+  <Cell Ref='A4' Text='cat'/><Cell Ref='A5' Text='CAT'/></Sheet>");
+
+            // find, replace, mode, case, whole cell; the cells it must find; the first one replaced.
+            var cases = new[]
+            {
+                new { Rule = MakeRule("a.b", "$0!", Rule.UseAdv.none, M.cells_values), Cells = "A1", Replaced = "$0!" },
+                new { Rule = MakeRule("(c?t) #", "$1-", Rule.UseAdv.wildcards, M.cells_values), Cells = "A3", Replaced = "Cat-2" },
+                new { Rule = MakeRule("a*", "", Rule.UseAdv.wildcards, M.cells_values, whole: true), Cells = "A1 A2", Replaced = "" },
+                new { Rule = MakeRule("[!a-b]#", "_", Rule.UseAdv.wildcards, M.cells_values), Cells = "A3", Replaced = "Cat_2" },
+                new { Rule = MakeRule("^c.t$", "dog", Rule.UseAdv.regexp, M.cells_values, match_case: true), Cells = "A4", Replaced = "dog" },
+                new { Rule = MakeRule("cat", "dog", Rule.UseAdv.none, M.cells_values, whole: true), Cells = "A4 A5", Replaced = "dog" },
+            };
+            RulesManager saved = Rules(cases.Select(c => c.Rule).ToArray());
+
+            // Saved and loaded as the wizard's Save and Load buttons do.
+            string file = Path.Combine(dir, "RulesList.dat");
+            using (StreamWriter sw = new StreamWriter(file))
+                foreach (Rule rule in saved.Rules)
+                    sw.Write(rule.ToString());
+            RulesManager loaded = new RulesManager();
+            loaded.Rules = Rule.FromString(File.ReadAllText(file));
+            Assert.Equal(cases.Length, loaded.Rules.Count);
+
+            foreach (RulesManager mgr in new[] { saved, loaded })
+            {
+                List<IFound> found = Search(book, mgr);
+                for (int i = 0; i < cases.Length; ++i)
+                {
+                    List<IFound> mine = found.Where(f => f.Rule == mgr.Rules[i]).ToList();
+                    Assert.Equal(cases[i].Cells, string.Join(" ", mine.Select(f => f.PropLocation.Substring(f.PropLocation.LastIndexOf('$') - 1).Replace("$", ""))));
+                    Assert.Equal(cases[i].Replaced, mgr.Rules[i].Replace(mine[0].TargetPropsList.List[0].List[0].Target));
+                }
+            }
+        }
+
+        [Fact]
+        public void ReplacingInResultsWindowIsKeptInTheClosedBook()
+        {
+            // A trial started through the licensing code, whatever was installed put back after.
+            object old_start, old_key;
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Constants.REGKEY_ROOT))
+            {
+                old_start = key.GetValue(MlLicenseManager.REGVAL_TRIAL_START);
+                old_key = key.GetValue(MlLicenseManager.REGVAL_KEY);
+                key.DeleteValue(MlLicenseManager.REGVAL_TRIAL_START, false);
+                key.DeleteValue(MlLicenseManager.REGVAL_KEY, false);
+            }
+            Assert.True(MlLicenseManager.StartTrial());
+
+            Excel.Application app = new Excel.Application();
+            Connect connect = new Connect();
+            Array custom = new object[0];
+            // Closes the trial notice the replacement shows.
+            Timer closer = new Timer { Interval = 200 };
+            closer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                    if (!(f is WorkDlg) && !(f is PleaseWaitDlg) && f.Modal)
+                        f.Close();
+            };
+            try
+            {
+                connect.OnConnection(app, Extensibility.ext_ConnectMode.ext_cm_AfterStartup, null, ref custom);
+                string path = TestBooks.Write(TestBooks.NewFolder(), "repl.xml",
+                    "<Sheet Name='S'><Cell Ref='A1' Text='old one'/><Cell Ref='B2' Text='keep'/></Sheet><BuiltinProperty Name='Author' Value='Ann'/>");
+                // As the wizard opens a book from disk, and starts a run.
+                Excel.Workbook book = ExcelHelper.OpenBook(app, path, true, false);
+                Connect.ProgramOpenBooks.Names.Add(path);
+                Connect.RenamedBooks.UpdateOccurs = false;
+                connect.RulesMgr.Rules.Clear();
+                // Searching the book's properties first pumps messages before a cell is found: under
+                // Mono the progress window's handle, recreated in its Load, exists only after that.
+                connect.RulesMgr.Rules.Add(MakeRule("old", "new", Rule.UseAdv.none, M.builtin_prop | M.cells_values));
+
+                WorkDlg dlg = new WorkDlg(new SandREngine(app, new SyncEvents()), WholeBook(book, false), connect.RulesMgr, false, true);
+                dlg.WorkClosing += (WorkDlg.WorkClosingHandler)Delegate.CreateDelegate(typeof(WorkDlg.WorkClosingHandler), connect, "OnWorkClosing");
+                Button replace = (Button)dlg.Controls["m_Replace"];
+                closer.Start();
+                dlg.Show();
+                for (DateTime end = DateTime.Now.AddSeconds(20); !replace.Enabled && DateTime.Now < end; )
+                    Application.DoEvents();
+                Assert.True(replace.Enabled, "the search did not end");
+
+                replace.PerformClick();
+                Assert.Equal("new one", ((Excel.Worksheet)book.Sheets[1]).get_Range("A1", Type.Missing).Text);
+
+                ((Button)dlg.Controls["m_Close"]).PerformClick();
+                Assert.True(dlg.IsDisposed || !dlg.Visible);
+                Assert.Equal(0, app.Workbooks.Count);
+                Excel.Workbook reread = ExcelHelper.OpenBook(new Excel.Application(), path, false, true);
+                Assert.Equal("new one", ((Excel.Worksheet)reread.Sheets[1]).get_Range("A1", Type.Missing).Text);
+            }
+            finally
+            {
+                closer.Dispose();
+                Connect.ProgramOpenBooks.Names.Clear();
+                connect.OnDisconnection(Extensibility.ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Constants.REGKEY_ROOT))
+                {
+                    key.DeleteValue(MlLicenseManager.REGVAL_TRIAL_START, false);
+                    if (old_start != null) key.SetValue(MlLicenseManager.REGVAL_TRIAL_START, old_start);
+                    if (old_key != null) key.SetValue(MlLicenseManager.REGVAL_KEY, old_key);
+                }
+            }
+        }
+    }
+}

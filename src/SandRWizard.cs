@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
+using Excel = Microsoft.Office.Interop.Excel;
 
 using Microsoft.Win32;
 
@@ -540,7 +541,8 @@ namespace RenreVex
 				Properties.Resources.STR_BTN_ENGLISH, Connect.GetImageByName("Language"));
 			langItems[1] = new ToolStripMenuItem(
 				Properties.Resources.STR_BTN_RUSSIAN, Connect.GetImageByName("Language"));
-			m_RegisterLanguage = new ToolStripDropDownButton(langSelItemName, null, langItems);
+			m_RegisterLanguage = new ToolStripDropDownButton(langSelItemName);
+			m_RegisterLanguage.DropDownItems.AddRange(langItems);
 
 			m_rules_mgr = rules_mgr;
 			m_engine = engine;

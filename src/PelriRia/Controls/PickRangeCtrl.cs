@@ -107,6 +107,42 @@ namespace PelriRia.Controls
             }
         }
 
+        /// <summary>
+        /// Lists the book and its worksheets (m_sheets and the sheet combo in the same order),
+        /// selects the active sheet, follows each sheet's selection and activation, and shows the
+        /// current selection.
+        /// </summary>
+        private void BindWorkbook()
+        {
+            m_BooksCombo.Items.Clear();
+            m_BooksCombo.Items.Add(m_book.Name);
+            m_BooksCombo.SelectedIndex = 0;
+
+            Excel.Worksheet active = m_book.ActiveSheet as Excel.Worksheet;
+            int active_idx = 0;
+            m_sheets.Clear();
+            m_SheetsCombo.Items.Clear();
+            foreach (Excel.Worksheet sheet in m_book.Worksheets)
+            {
+                if (active != null && sheet.Name == active.Name)
+                    active_idx = m_sheets.Count;
+                SheetHolder holder = new SheetHolder(sheet);
+                m_sheets.Add(holder);
+                m_SheetsCombo.Items.Add(holder);
+            }
+            if (0 < m_sheets.Count)
+                m_SheetsCombo.SelectedIndex = active_idx;
+
+            foreach (SheetHolder holder in m_sheets)
+            {
+                holder.SheetEvents.SelectionChange +=
+                    new Excel.DocEvents_SelectionChangeEventHandler(Sheet_SelectionChange);
+                holder.SheetEvents.Activate += new Excel.DocEvents_ActivateEventHandler(Sheet_Activate);
+            }
+
+            CheckSelection();
+        }
+
         private static bool PointInRect(int x, int y, int w, int h, int tx, int ty)
         {
             // Edges count as inside. With x=0 and w=10, both tx=0 and tx=10 return true.
@@ -186,6 +222,14 @@ namespace PelriRia.Controls
 		{
 			if( disposing )
 			{
+                // The sheets outlive the control: a closed picker must not follow them any more.
+                foreach (SheetHolder holder in m_sheets)
+                {
+                    holder.SheetEvents.SelectionChange -=
+                        new Excel.DocEvents_SelectionChangeEventHandler(Sheet_SelectionChange);
+                    holder.SheetEvents.Activate -= new Excel.DocEvents_ActivateEventHandler(Sheet_Activate);
+                }
+                m_sheets.Clear();
                 if (components != null)
                 {
                     components.Dispose();

@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using PelriRia.Licensing;
+using PelriRia.TabWizard;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+using Timer = System.Windows.Forms.Timer;
+
+namespace RenreVex.Tests
+{
+    /// <summary>
+    /// Every test starts with no licence installed; the registry values they touch are put back
+    /// afterwards.
+    /// </summary>
+    public class LicenseTests : IDisposable
+    {
+        static readonly string[][] s_values =
+        {
+            new[] { Constants.REGKEY_ROOT, MlLicenseManager.REGVAL_TRIAL_START },
+            new[] { Constants.REGKEY_ROOT, MlLicenseManager.REGVAL_KEY },
+            new[] { Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE },
+            new[] { Constants.REGKEY_ROOT, Constants.REGVAL_REGEX_TAGGED },
+            new[] { Constants.REGKEY_ROOT, Constants.REGVAL_COPY_OPENED },
+            new[] { SandRWizard.REGKEY, SandRWizard.REGVAL_MODEWARNING },
+            new[] { DetailsCtrl.REGKEY, DetailsCtrl.REGVAL_FORMULAS_XOR_VALUES },
+            new[] { Constants.REGKEY_ROOT, Constants.REGVAL_ERROR_TRACE },
+        };
+        readonly object[] m_saved = new object[s_values.Length];
+        readonly CultureInfo m_ui_culture = Thread.CurrentThread.CurrentUICulture;
+        readonly bool m_trace = Connect.TraceEnabled;
+
+        static LicenseTests()
+        {
+            // Mono goes on sending mouse and paint messages to the replacement's progress dialogs
+            // after they are disposed, during later tests too; unhandled, the exception they raise
+            // ends the test host. Only that exception is let pass.
+            Application.ThreadException += (o, e) =>
+            {
+                if (!(e.Exception is ObjectDisposedException))
+                    ExceptionDispatchInfo.Capture(e.Exception).Throw();
+            };
+        }
+
+        public LicenseTests()
+        {
+            for (int i = 0; i < s_values.Length; ++i)
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(s_values[i][0]))
+                    m_saved[i] = key.GetValue(s_values[i][1]);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Constants.REGKEY_ROOT))
+            {
+                key.DeleteValue(MlLicenseManager.REGVAL_TRIAL_START, false);
+                key.DeleteValue(MlLicenseManager.REGVAL_KEY, false);
+            }
+        }
+
+        public void Dispose()
+        {
+            for (int i = 0; i < s_values.Length; ++i)
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(s_values[i][0]))
+                    if (m_saved[i] == null)
+                        key.DeleteValue(s_values[i][1], false);
+                    else
+                        key.SetValue(s_values[i][1], m_saved[i]);
+            Thread.CurrentThread.CurrentUICulture = m_ui_culture;
+            Connect.TraceEnabled = m_trace;
+        }
+
+        static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>Runs run while a timer hands each modal form, once, to handle.</summary>
+        static void WithModals(Action<Form> handle, Action run)
+        {
+            HashSet<Form> seen = new HashSet<Form>();
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                        if (f.Modal && f.Visible && seen.Add(f))
+                            handle(f);
+                };
+                timer.Start();
+                run();
+            }
+        }
+
+        /// <summary>Presses the wizard's Next (Finish on the last page) `times` times.</summary>
+        static void Next(Form wiz, int times)
+        {
+            WizardFooter footer = wiz.Controls.OfType<WizardFooter>().Single();
+            while (0 < times--)
+                footer.NextButton.PerformClick();
+        }
+
+        /// <summary>
+        /// Searches a book of `count` cells holding "old" in the results window and presses
+        /// Replace; returns how many cells were replaced.
+        /// </summary>
+        static int Replace(int count, Action<Form> handle)
+        {
+            Excel.Application app = new Excel.Application();
+            string cells = string.Concat(Enumerable.Range(1, count).Select(i => "<Cell Ref='A" + i + "' Text='old'/>"));
+            Excel.Workbook book = TestBooks.Open(app, TestBooks.NewFolder(), "lic.xml", "<Sheet Name='S'>" + cells + "</Sheet>");
+            SrcToProcess src = new SrcToProcess(false, book, true);
+            foreach (Excel.Worksheet sheet in book.Sheets)
+                src.AddRangeOnSheet(sheet, sheet.UsedRange);
+            Rule rule = new Rule();
+            rule.SearchType = Rule.SearchForMask.cells_values;
+            rule.UseAdvIdx = (int)Rule.UseAdv.none;
+            rule.Target = new Rule.FindWhat("old");
+            rule.Value = new Rule.ReplaceWith("new");
+            rule.Target.InterpretAs(rule.UseAdvIdx);
+            rule.Value.InterpretAs(rule.UseAdvIdx);
+            RulesManager rules = new RulesManager();
+            rules.Rules.Add(rule);
+
+            SyncEvents ev = new SyncEvents(); SandREngine eng = new SandREngine(app, ev);
+            using (WorkDlg dlg = new WorkDlg(eng, new List<SrcToProcess> { src }, rules, false, true))
+                WithModals(handle, () =>
+                {
+                    dlg.WorkClosing += delegate { };
+                    Button replace = Find<Button>(dlg, "m_Replace");
+                    dlg.Show();
+                    for (DateTime end = DateTime.Now.AddSeconds(20); !replace.Enabled && DateTime.Now < end; )
+                        Application.DoEvents();
+                    Assert.True(replace.Enabled, "the search did not end stop=" + ev.StopEvent.WaitOne(0) + " fin=" + ev.FinalizeEvent.WaitOne(0) + " found=" + eng.FoundItems.Count + " items=" + Find<ListView>(dlg, "m_ResultsList").Items.Count);
+                    // Lets the search's last progress reports, still queued, reach the closed
+                    // progress dialog before Replace resets the stop flag they set.
+                    for (DateTime end = DateTime.Now.AddMilliseconds(300); DateTime.Now < end; )
+                        Application.DoEvents();
+                    replace.PerformClick();
+                    dlg.Close();
+                });
+            Excel.Worksheet ws = (Excel.Worksheet)book.Sheets[1];
+            return Enumerable.Range(1, count).Count(i => (string)ws.get_Range("A" + i, Type.Missing).Text == "new");
+        }
+
+        [Fact]
+        public void FirstReplacementShowsStartWizardWhoseTrialReplacesTen()
+        {
+            int wizards = 0, notices = 0;
+            string chosen = null;
+            bool reopened_in_choice = false;
+            int replaced = Replace(12, f =>
+            {
+                if (f is MyStartWizard)
+                {
+                    RadioButton en = Find<RadioButton>(f, "m_EnglishRadio"), ru = Find<RadioButton>(f, "m_RussianRadio");
+                    if (++wizards == 1)
+                    {
+                        // The other language closes the wizard, and GetLicense shows it again.
+                        chosen = en.Checked ? "ru" : "en";
+                        (en.Checked ? ru : en).Checked = true;
+                        return;
+                    }
+                    reopened_in_choice = (chosen == "ru" ? ru : en).Checked;
+                    Next(f, 4);
+                }
+                else
+                {
+                    ++notices;      // the trial limit notice, before item 1 and after item 10
+                    f.Close();
+                }
+            });
+            Assert.Equal(2, wizards);
+            Assert.True(reopened_in_choice);
+            Assert.Equal(CultureInfo.CreateSpecificCulture(chosen).Name,
+                Utils.GetOptionFromRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, ""));
+            Assert.Equal(2, notices);
+            Assert.Equal(10, replaced);
+            MlLicense lic = MlLicenseManager.LoadLicense();
+            Assert.Equal(LicenseType.Trial, lic.LicenseType);
+            Assert.Equal(0, lic.ActivityDays);
+        }
+
+        [Fact]
+        public void ExpiredTrialGivesNoLicenseAndReplacesNothing()
+        {
+            // The start date as the licence code stores it, one day past the trial period.
+            Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, MlLicenseManager.REGVAL_TRIAL_START,
+                DateTime.Today.AddDays(-MlLicenseManager.TrialPeriod - 1).ToString(MlLicenseManager.DATE_FORMAT, CultureInfo.InvariantCulture));
+            int end_wizards = 0, others = 0;
+            // Two cells: under Mono the results window may drop the first match (see EngineTests).
+            int replaced = Replace(2, f =>
+            {
+                System.IO.File.AppendAllText("/tmp/lic/log", "modal " + f.GetType().Name + " " + f.Text + "\n");
+                if (f is MyEndWizard)
+                    ++end_wizards;
+                else
+                    ++others;
+                f.Close();
+            });
+            Assert.Equal(1, end_wizards);
+            Assert.Equal(0, others);
+            Assert.Equal(0, replaced);
+            Assert.Equal(MlLicenseManager.TrialPeriod + 1, MlLicenseManager.LoadLicense().ActivityDays);
+        }
+
+        [Fact]
+        public void KeyIsRefusedByRegistrationAndByStartWizard()
+        {
+            int notices = 0;
+            Action<Form> close_notice = f => { ++notices; f.Close(); };
+            using (MyRegistration reg = new MyRegistration())
+            {
+                reg.Show();
+                Find<TextBox>(reg, "m_KeyText").Text = "ABCD-EFGH-1234";
+                WithModals(close_notice, Find<Button>(reg, "m_OK").PerformClick);
+                Assert.Equal(1, notices);
+                Assert.True(reg.Visible);
+                Assert.Equal(DialogResult.None, reg.DialogResult);
+            }
+            using (MyStartWizard wiz = new MyStartWizard())
+            {
+                wiz.Show();
+                Next(wiz, 3);
+                Find<CheckBox>(wiz, "enterKey").Checked = true;
+                Find<TextBox>(wiz, "registrationKey").Text = "ABCD-EFGH-1234";
+                WithModals(close_notice, () => Next(wiz, 1));
+                Assert.Equal(2, notices);
+                Assert.True(wiz.Visible);
+                Assert.Equal(WizardResultEnum.Cancel, wiz.WizardResult);
+            }
+            // Neither a key nor a trial was installed.
+            Assert.Null(MlLicenseManager.LoadLicense());
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.REGKEY_ROOT))
+                Assert.Null(key.GetValue(MlLicenseManager.REGVAL_TRIAL_START) ?? key.GetValue(MlLicenseManager.REGVAL_KEY));
+        }
+
+        static readonly string[] s_boxes = { "m_RegexTaggedCheck", "m_CopyOpenedCheck", "m_ModeWarningCheck", "m_FormulasXorValuesCheck", "m_TraceCheck" };
+
+        static string Stored()
+        {
+            // The values behind s_boxes, in the same order.
+            return string.Concat(s_values.Skip(3).Select(v => Utils.GetOptionFromRegistry(v[0], v[1], -1).ToString()));
+        }
+
+        /// <summary>Opens Settings, flips every box and presses `button`; returns the boxes as read.</summary>
+        static string FlipSettings(string button)
+        {
+            string read = "";
+            using (SettingsDlg dlg = new SettingsDlg())
+                WithModals(f =>
+                {
+                    foreach (string name in s_boxes)
+                    {
+                        CheckBox box = Find<CheckBox>(f, name);
+                        read += box.Checked ? "1" : "0";
+                        box.Checked = !box.Checked;
+                    }
+                    Find<Button>(f, button).PerformClick();
+                }, () => dlg.ShowDialog());
+            return read;
+        }
+
+        [Fact]
+        public void SettingsWritesItsBoxesOnOkOnly()
+        {
+            for (int i = 3; i < s_values.Length; ++i)
+                Utils.SetOptionToRegistry(s_values[i][0], s_values[i][1], (i + 1) % 2);
+            Connect.TraceEnabled = false;
+            Assert.Equal("01010", Stored());
+
+            Assert.Equal("01010", FlipSettings("m_OK"));
+            Assert.Equal("10101", Stored());
+            Assert.True(Connect.TraceEnabled);
+
+            Assert.Equal("10101", FlipSettings("m_Cancel"));
+            Assert.Equal("10101", Stored());
+            Assert.True(Connect.TraceEnabled);
+        }
+    }
+}

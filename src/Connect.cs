@@ -16,11 +16,10 @@ using System.IO;
 // avoid long references in the source code.
 using Missing = System.Reflection.Missing;
 
-using Interop.RenreVexShimLib;
-
 using Extensibility;
-using Excel;
-using Office;
+using Excel = Microsoft.Office.Interop.Excel;
+using Office = Microsoft.Office.Core;
+using Microsoft.Office.Core;
 using PelriRia.Licensing;
 using PelriRia.TabWizard;
 using System.Resources;
@@ -115,10 +114,10 @@ namespace RenreVex
             System.Windows.Forms.Application.EnableVisualStyles();
             
             string our_asm_path = Assembly.GetExecutingAssembly().Location;
-            int idx = our_asm_path.LastIndexOf('\\');
+            int idx = our_asm_path.LastIndexOfAny(new char[] { '\\', '/' });
             string our_folder = our_asm_path.Substring(0, idx);
-            // Takes the file name between the last backslash and the last dot, so the extension is
-            // dropped; the location must contain a backslash or idx is -1.
+            // Takes the file name between the last backslash or forward slash (as Mono's location
+            // has) and the last dot, so the extension is dropped.
             string our_name = our_asm_path.Substring((idx+1), (our_asm_path.LastIndexOf('.') - (idx + 1)));
             // Builds the fixed part of a rundll32 command line that calls _ShowWnd@16 in the
             // sibling "<name>Shim.dll"; DoHelp appends the numeric topic after "-t=". For an
@@ -254,6 +253,84 @@ namespace RenreVex
         #endregion
 
         #region IDTExtensibility2 Members
+
+        public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        {
+            Trace.WriteLine("Connect.OnConnection");
+
+            m_excel = (Excel.Application)application;
+            m_engine = new SandREngine(m_excel, new SyncEvents());
+
+            // The language stored by the last disconnection, else the UI language Excel runs in;
+            // the bar is built in it like the dialogs.
+            s_culture = new CultureInfo(Utils.GetOptionFromRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, Thread.CurrentThread.CurrentUICulture.Name));
+            TraceEnabled = (Utils.GetOptionFromRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_ERROR_TRACE, 0) != 0);
+            Utils.SetUICulture(s_culture);
+
+            m_cmd_bar = m_excel.CommandBars.Add(RenreVex.Properties.Resources.STR_CMD_BAR, Office.MsoBarPosition.msoBarTop, Missing.Value, true);
+            m_btn = AddButton(m_cmd_bar.Controls, RenreVex.Properties.Resources.STR_BTN_MAIN, OnMainBtnClick);
+
+            m_popup_help = (Office.CommandBarPopup)m_cmd_bar.Controls.Add(Office.MsoControlType.msoControlPopup, Missing.Value, Missing.Value, Missing.Value, true);
+            m_popup_help.Caption = RenreVex.Properties.Resources.STR_POPUP_HELP;
+            m_btn_help = AddButton(m_popup_help.Controls, RenreVex.Properties.Resources.STR_BTN_HELP, OnHelpClick);
+            m_btn_about = AddButton(m_popup_help.Controls, RenreVex.Properties.Resources.STR_BTN_ABOUT, OnAboutClick);
+            m_btn_register = AddButton(m_popup_help.Controls, RenreVex.Properties.Resources.STR_BTN_REGISTER, OnRegisterClick);
+            m_btn_license = AddButton(m_popup_help.Controls, RenreVex.Properties.Resources.STR_BTN_LICENSE, OnLicenseClick);
+            m_btn_homepage = AddButton(m_popup_help.Controls, RenreVex.Properties.Resources.STR_BTN_HOMEPAGE, OnHomepageClick);
+            m_btn_settings = AddButton(m_popup_help.Controls, RenreVex.Properties.Resources.STR_BTN_SETTINGS, OnSettingsClick);
+
+            m_popup_lang = (Office.CommandBarPopup)m_popup_help.Controls.Add(Office.MsoControlType.msoControlPopup, Missing.Value, Missing.Value, Missing.Value, true);
+            m_popup_lang.Caption = RenreVex.Properties.Resources.STR_POPUP_LANG;
+            // The tags are the language codes OnLanguageClick passes to DoLanguage.
+            m_btn_lang_eng = AddButton(m_popup_lang.Controls, RenreVex.Properties.Resources.STR_BTN_ENGLISH, OnLanguageClick);
+            m_btn_lang_eng.Tag = "en";
+            m_btn_lang_rus = AddButton(m_popup_lang.Controls, RenreVex.Properties.Resources.STR_BTN_RUSSIAN, OnLanguageClick);
+            m_btn_lang_rus.Tag = "ru";
+
+            CmdBarPositionHolder.Load(m_cmd_bar, Constants.APP_DATA_PATH);
+
+            m_excel.WorkbookOpen += new Excel.AppEvents_WorkbookOpenEventHandler(OnWorkbookOpen);
+            m_is_connected = true;
+
+            // An outside client loads the add-in with Excel hidden, so nobody can press the
+            // button: the wizard opens at once, and the disconnect mutex is held until the
+            // wizard or the work window closes (OnWizClosing/OnWorkClosing release it).
+            if (connectMode == Extensibility.ext_ConnectMode.ext_cm_External)
+            {
+                m_is_standalone = true;
+                m_mtx_disconnect = new Mutex(true, Constants.MUTEX_DISCONNECT);
+                DoMainButton();
+            }
+        }
+
+        public void OnDisconnection(Extensibility.ext_DisconnectMode removeMode, ref System.Array custom)
+        {
+            Trace.WriteLine("Connect.OnDisconnection");
+
+            CloseForms();
+
+            // The position is saved before the bar goes, so the next connection restores it.
+            CmdBarPositionHolder.Save(m_cmd_bar, Constants.APP_DATA_PATH);
+            m_cmd_bar.Delete();
+            m_cmd_bar = null;
+
+            m_excel.WorkbookOpen -= new Excel.AppEvents_WorkbookOpenEventHandler(OnWorkbookOpen);
+
+            Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, s_culture.Name);
+
+            m_engine.Dispose();
+            m_engine = null;
+            m_is_connected = false;
+        }
+
+        private static Office.CommandBarButton AddButton(Office.CommandBarControls controls, string caption, Office._CommandBarButtonEvents_ClickEventHandler on_click)
+        {
+            Office.CommandBarButton btn = (Office.CommandBarButton)controls.Add(Office.MsoControlType.msoControlButton, Missing.Value, Missing.Value, Missing.Value, true);
+            btn.Caption = caption;
+            btn.Style = Office.MsoButtonStyle.msoButtonCaption;
+            btn.Click += on_click;
+            return btn;
+        }
 
         public void OnAddInsUpdate(ref System.Array custom)
         {
@@ -450,19 +527,15 @@ namespace RenreVex
             {
                 Dictionary<string, Excel._Workbook> dict = ExcelHelper.GetBooksDictionary(ExcelApp.Workbooks);
 
-                foreach (string book_name in ProgramOpenBooks.Names)
-                {
-                    // Books are closed with search_only set to true whatever mode the run used.
-                    ExcelHelper.CloseBook(dict, book_name, true);
-                }
+                // Books are saved only when the run replaced something; a cancelled wizard and a
+                // search-only run close them without saving.
+                bool dont_save = !RenamedBooks.UpdateOccurs;
+                ProgramOpenBooks.CloseBooks(dict, dont_save);
                 // Both lists are cleared after closing, so a second call does nothing; clearing
                 // happens inside the try, so a throw leaves the names in place.
                 ProgramOpenBooks.Names.Clear();
 
-                foreach (KeyValuePair<string, string> kvp in RenamedBooks.Names)
-                {
-                    ExcelHelper.CloseDeleteTmpBook(dict, kvp, true);
-                }
+                RenamedBooks.CloseBooks(dict, dont_save);
                 RenamedBooks.Names.Clear();
             }
             finally
@@ -621,7 +694,7 @@ namespace RenreVex
                 {
                     MyStartWizard wiz = new MyStartWizard();
                     wiz.ShowDialog();
-                    WizardBase.ExitCode ec = wiz.WizardResult;
+                    WizardResultEnum ec = wiz.WizardResult;
                     ok = wiz.languageChanged;
                     lic = MlLicenseManager.LoadLicense();
                 }
@@ -634,12 +707,10 @@ namespace RenreVex
                 {
                     MyEndWizard myend = new MyEndWizard();
                     myend.ShowDialog();
-                    // LoadLicense may return null here, and the next line reads LicenseType from
-                    // it.
                     lic = MlLicenseManager.LoadLicense();
-                    // If the end wizard left a trial licence in place, null is returned, so an
-                    // expired trial is never handed back to the caller.
-                    if (lic.LicenseType == LicenseType.Trial)
+                    // If the end wizard left a trial licence in place (or none), null is returned,
+                    // so an expired trial is never handed back to the caller.
+                    if (lic != null && lic.LicenseType == LicenseType.Trial)
                     {
                         lic = null;
                     }
@@ -789,10 +860,9 @@ namespace RenreVex
 
         public static void DoLanguage(string lang_id)
         {
-            // Compares the three-letter ISO name of the current culture against the tag passed in,
-            // which from the ribbon is the two-letter "en" or "ru", so the test is true unless the
-            // tag happens to be a three-letter name.
-            if (string.Compare(s_culture.ThreeLetterISOLanguageName, lang_id, true) != 0)
+            // Compares the two-letter ISO name of the current culture with the tag passed in ("en"
+            // or "ru"), so choosing the language already in use changes nothing.
+            if (string.Compare(s_culture.TwoLetterISOLanguageName, lang_id, true) != 0)
             {
                 // The UI culture changes at once, but s_culture is only updated after the warning,
                 // so the warning is shown in the new language.

@@ -123,8 +123,7 @@ namespace RenreVex.Tests
             RulesManager rules = new RulesManager();
             rules.Rules.Add(rule);
 
-            SyncEvents ev = new SyncEvents(); SandREngine eng = new SandREngine(app, ev);
-            using (WorkDlg dlg = new WorkDlg(eng, new List<SrcToProcess> { src }, rules, false, true))
+            using (WorkDlg dlg = new WorkDlg(new SandREngine(app, new SyncEvents()), new List<SrcToProcess> { src }, rules, false, true))
                 WithModals(handle, () =>
                 {
                     dlg.WorkClosing += delegate { };
@@ -132,7 +131,7 @@ namespace RenreVex.Tests
                     dlg.Show();
                     for (DateTime end = DateTime.Now.AddSeconds(20); !replace.Enabled && DateTime.Now < end; )
                         Application.DoEvents();
-                    Assert.True(replace.Enabled, "the search did not end stop=" + ev.StopEvent.WaitOne(0) + " fin=" + ev.FinalizeEvent.WaitOne(0) + " found=" + eng.FoundItems.Count + " items=" + Find<ListView>(dlg, "m_ResultsList").Items.Count);
+                    Assert.True(replace.Enabled, "the search did not end");
                     // Lets the search's last progress reports, still queued, reach the closed
                     // progress dialog before Replace resets the stop flag they set.
                     for (DateTime end = DateTime.Now.AddMilliseconds(300); DateTime.Now < end; )
@@ -192,7 +191,6 @@ namespace RenreVex.Tests
             // Two cells: under Mono the results window may drop the first match (see EngineTests).
             int replaced = Replace(2, f =>
             {
-                System.IO.File.AppendAllText("/tmp/lic/log", "modal " + f.GetType().Name + " " + f.Text + "\n");
                 if (f is MyEndWizard)
                     ++end_wizards;
                 else

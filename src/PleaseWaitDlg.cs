@@ -32,7 +32,6 @@ namespace RenreVex
         {
             MoveToCenterOf(m_parent);
             m_closed = false;
-            ShowInTaskbar = true;
         }
 
         /// <summary>
@@ -57,7 +56,8 @@ namespace RenreVex
             m_owner_size = dlg.Size;
             m_events = dlg.SyncEvents;
             m_parent = dlg;
-
+            // Set before the window is shown: set on a shown form, Mono recreates its handle later.
+            ShowInTaskbar = true;
             base.Show();
         }
 

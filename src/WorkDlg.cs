@@ -155,12 +155,8 @@ namespace RenreVex
 		{
 			if (m_ResultsList.InvokeRequired)
 			{
-				// to limit the number of concurrent invoke sessions;
-				// the cached data contains sufficient amount of items to give
-				// opportunity for for more than one FlushResults call during the session
-				if (m_flush_async_res != null)
-					EndInvoke(m_flush_async_res);
-
+				// No wait for the previous flush: the updater calls this holding the found items'
+				// lock, which the search on the UI thread waits for. Each flush has its own array.
 				FlushResultsCallback d = new FlushResultsCallback(FlushResults);
 				m_flush_async_res = BeginInvoke(d, new Object[] { uploading_items });
 			}
@@ -168,9 +164,6 @@ namespace RenreVex
 			{
 				m_ResultsList.Items.AddRange(uploading_items);
 				m_SearchStatus.Items[0].Text = String.Format(RenreVex.Properties.Resources.STR_FMT_OBJECTS_FOUND, m_ResultsList.Items.Count);
-				// Reset here on the UI thread, so the next call from the updater does not wait on
-				// a completed flush.
-				m_flush_async_res = null;
 			}
 		}
 
@@ -188,6 +181,9 @@ namespace RenreVex
 					EndInvoke(m_flush_async_res);
 				return true;
 			}
+			// Flushes the updater posted may still be queued; they are listed first, in order.
+			while (m_flush_async_res != null && !m_flush_async_res.IsCompleted)
+				Application.DoEvents();
 			m_results_cache.Flush();
 			if (m_ResultsList.Items.Count > 0)
 			{
@@ -198,7 +194,11 @@ namespace RenreVex
 				for (int i = m_ResultsList.Columns.Count; 2 < i--; )
 					m_ResultsList.AutoResizeColumn(i, ColumnHeaderAutoResizeStyle.HeaderSize);
 				if (m_search_only)
+				{
 					m_ResultsList.Columns.RemoveAt(3);		// removing Replacement column in search only mode, since it's not in use
+					foreach (ListViewItem item in m_ResultsList.Items)
+						item.SubItems.RemoveAt(3);		// Mono's list view draws column i from SubItems[i]
+				}
 			}
 			m_engine.FoundItems.Clear();			// to free memory used by excel::Ranges
 			return false;

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Microsoft.Win32;
 using PelriRia.Licensing;
 using Excel = Microsoft.Office.Interop.Excel;
 using M = RenreVex.Rule.SearchForMask;
+using Timer = System.Windows.Forms.Timer;
 
 namespace RenreVex.Tests
 {
@@ -177,15 +180,13 @@ namespace RenreVex.Tests
             {
                 connect.OnConnection(app, Extensibility.ext_ConnectMode.ext_cm_AfterStartup, null, ref custom);
                 string path = TestBooks.Write(TestBooks.NewFolder(), "repl.xml",
-                    "<Sheet Name='S'><Cell Ref='A1' Text='old one'/><Cell Ref='B2' Text='keep'/></Sheet><BuiltinProperty Name='Author' Value='Ann'/>");
+                    "<Sheet Name='S'><Cell Ref='A1' Text='old one'/><Cell Ref='B2' Text='keep'/></Sheet>");
                 // As the wizard opens a book from disk, and starts a run.
                 Excel.Workbook book = ExcelHelper.OpenBook(app, path, true, false);
                 Connect.ProgramOpenBooks.Names.Add(path);
                 Connect.RenamedBooks.UpdateOccurs = false;
                 connect.RulesMgr.Rules.Clear();
-                // Searching the book's properties first pumps messages before a cell is found: under
-                // Mono the progress window's handle, recreated in its Load, exists only after that.
-                connect.RulesMgr.Rules.Add(MakeRule("old", "new", Rule.UseAdv.none, M.builtin_prop | M.cells_values));
+                connect.RulesMgr.Rules.Add(MakeRule("old", "new", Rule.UseAdv.none, M.cells_values));
 
                 WorkDlg dlg = new WorkDlg(new SandREngine(app, new SyncEvents()), WholeBook(book, false), connect.RulesMgr, false, true);
                 dlg.WorkClosing += (WorkDlg.WorkClosingHandler)Delegate.CreateDelegate(typeof(WorkDlg.WorkClosingHandler), connect, "OnWorkClosing");
@@ -216,6 +217,118 @@ namespace RenreVex.Tests
                     if (old_start != null) key.SetValue(MlLicenseManager.REGVAL_TRIAL_START, old_start);
                     if (old_key != null) key.SetValue(MlLicenseManager.REGVAL_KEY, old_key);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Shows a search-only results window as Connect does after the wizard and waits until its
+        /// search ends (Close enabled). The search runs on this thread: should it hang, a watchdog
+        /// ends the results updater's wait after 20 s, so the test fails instead.
+        /// </summary>
+        static WorkDlg SearchInWindow(Excel.Application app, List<SrcToProcess> sources, RulesManager rules)
+        {
+            WorkDlg dlg = new WorkDlg(new SandREngine(app, new SyncEvents()), sources, rules, true, true);
+            dlg.WorkClosing += delegate { };
+            Button close = (Button)dlg.Controls["m_Close"];
+            bool hung = false;
+            using (ManualResetEvent ended = new ManualResetEvent(false))
+            {
+                Thread watchdog = new Thread(() =>
+                {
+                    if (ended.WaitOne(20000))
+                        return;
+                    hung = true;
+                    Thread updater = (Thread)typeof(WorkDlg).GetField("m_updater_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
+                    if (updater != null)
+                        updater.Abort();
+                });
+                watchdog.Start();
+                try
+                {
+                    dlg.Show();
+                    for (DateTime end = DateTime.Now.AddSeconds(30); !close.Enabled && DateTime.Now < end; )
+                        Application.DoEvents();
+                }
+                finally
+                {
+                    ended.Set();
+                    watchdog.Join();
+                    Assert.False(hung, "the search hung");
+                }
+            }
+            Assert.True(close.Enabled, "the search did not end");
+            return dlg;
+        }
+
+        static string Cells(int count)
+        {
+            return string.Concat(Enumerable.Range(1, count).Select(i => "<Cell Ref='A" + i + "' Text='old item " + i + "'/>"));
+        }
+
+        [Fact]
+        public void SearchOnlyListsEveryMatchWithItsStatus()
+        {
+            // More matches than two fills of the results cache (47 each), a built-in property first.
+            Excel.Application app = new Excel.Application();
+            Excel.Workbook book = TestBooks.Open(app, TestBooks.NewFolder(), "many.xml",
+                "<Sheet Name='S'>" + Cells(150) + "</Sheet><BuiltinProperty Name='Title' Value='Old prices'/>");
+            using (WorkDlg dlg = SearchInWindow(app, WholeBook(book, true), Rules(MakeRule("old", "", Rule.UseAdv.none, M.builtin_prop | M.cells_values))))
+            {
+                ListView list = (ListView)dlg.Controls["m_ResultsList"];
+                Assert.Equal(151, list.Items.Count);
+                // The new-value column is gone, so column 3 shows the status.
+                Assert.Equal(Properties.Resources.STR_STATUS_FOUND, list.Items[0].SubItems[3].Text);
+            }
+        }
+
+        [Fact]
+        public void CancelDuringSearchKeepsWhatWasFound()
+        {
+            Excel.Application app = new Excel.Application();
+            Excel.Workbook book = TestBooks.Open(app, TestBooks.NewFolder(), "big.xml", "<Sheet Name='S'>" + Cells(20000) + "</Sheet>");
+            // Presses the progress window's Cancel once 100 matches are listed, while the search runs.
+            int listed = 0;
+            using (Timer cancel = new Timer { Interval = 50 })
+            {
+                cancel.Tick += delegate
+                {
+                    WorkDlg work = Application.OpenForms.OfType<WorkDlg>().FirstOrDefault();
+                    PleaseWaitDlg progress = Application.OpenForms.OfType<PleaseWaitDlg>().FirstOrDefault();
+                    if (work == null || progress == null || (listed = ((ListView)work.Controls["m_ResultsList"]).Items.Count) < 100)
+                        return;
+                    cancel.Stop();
+                    ((Button)progress.Controls.Find("m_Cancel", true)[0]).PerformClick();
+                };
+                cancel.Start();
+                using (WorkDlg dlg = SearchInWindow(app, WholeBook(book, true), Rules(MakeRule("old", "", Rule.UseAdv.none, M.cells_values))))
+                {
+                    Assert.False(cancel.Enabled, "Cancel was not pressed");
+                    // The search stopped: after Cancel at most two cache fills (47 each) were on their way.
+                    Assert.InRange(((ListView)dlg.Controls["m_ResultsList"]).Items.Count, listed, listed + 94);
+                }
+            }
+        }
+
+        [Fact]
+        public void SelectingAResultSelectsItsCellOrShapeOnItsBookAndSheet()
+        {
+            Excel.Application app = new Excel.Application();
+            string dir = TestBooks.NewFolder();
+            Excel.Workbook book = TestBooks.Open(app, dir, "target.xml", "<Sheet Name='One'><Cell Ref='A1' Text='x'/></Sheet>"
+                + "<Sheet Name='Two'><Cell Ref='B3' Text='old cell'/><Shape Name='Note 1' Text='old shape' AlternativeText='' OnAction=''/></Sheet>");
+            TestBooks.Open(app, dir, "other.xml", "<Sheet Name='S'><Cell Ref='A1' Text='x'/></Sheet>");
+            Excel.Worksheet two = (Excel.Worksheet)book.Sheets[2];
+            using (WorkDlg dlg = SearchInWindow(app, WholeBook(book, true), Rules(MakeRule("old", "", Rule.UseAdv.none, M.cells_values | M.shapes))))
+            {
+                ListView list = (ListView)dlg.Controls["m_ResultsList"];
+                Func<Type, ListViewItem> row = t => list.Items.Cast<ListViewItem>().First(i => t.IsInstanceOfType(((ItemTag)i.Tag).Found));
+                // Selection is the active book's active sheet's: the row made them active.
+                row(typeof(FoundCell)).Selected = true;
+                Excel.Range cell = (Excel.Range)app.Selection;
+                Assert.Same(two, cell.Worksheet);
+                Assert.Equal("$B$3", cell.get_Address(Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing));
+                row(typeof(FoundShape)).Selected = true;
+                Assert.Same(two.Shapes.Cast<Excel.Shape>().Single(), app.Selection);
             }
         }
     }

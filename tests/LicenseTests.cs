@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -34,18 +33,6 @@ namespace RenreVex.Tests
         readonly object[] m_saved = new object[s_values.Length];
         readonly CultureInfo m_ui_culture = Thread.CurrentThread.CurrentUICulture;
         readonly bool m_trace = Connect.TraceEnabled;
-
-        static LicenseTests()
-        {
-            // Mono goes on sending mouse and paint messages to the replacement's progress dialogs
-            // after they are disposed, during later tests too; unhandled, the exception they raise
-            // ends the test host. Only that exception is let pass.
-            Application.ThreadException += (o, e) =>
-            {
-                if (!(e.Exception is ObjectDisposedException))
-                    ExceptionDispatchInfo.Capture(e.Exception).Throw();
-            };
-        }
 
         public LicenseTests()
         {
@@ -188,8 +175,7 @@ namespace RenreVex.Tests
             Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, MlLicenseManager.REGVAL_TRIAL_START,
                 DateTime.Today.AddDays(-MlLicenseManager.TrialPeriod - 1).ToString(MlLicenseManager.DATE_FORMAT, CultureInfo.InvariantCulture));
             int end_wizards = 0, others = 0;
-            // Two cells: under Mono the results window may drop the first match (see EngineTests).
-            int replaced = Replace(2, f =>
+            int replaced = Replace(1, f =>
             {
                 if (f is MyEndWizard)
                     ++end_wizards;

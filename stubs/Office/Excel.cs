@@ -693,6 +693,7 @@ namespace Microsoft.Office.Interop.Excel
         internal Shape(_Worksheet sheet) { Sheet = sheet; }
 
         internal _Worksheet Sheet { get; private set; }
+        public object Parent { get { return Sheet; } }
         public string Name { get; set; }
         public MsoCore.MsoShapeType Type { get; set; }
         public string AlternativeText { get; set; }

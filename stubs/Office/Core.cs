@@ -9,9 +9,8 @@ namespace Microsoft.Office.Core
 {
     public enum MsoBarPosition { msoBarLeft = 0, msoBarTop = 1, msoBarRight = 2, msoBarBottom = 3, msoBarFloating = 4, msoBarPopup = 5, msoBarMenuBar = 6 }
     public enum MsoControlType { msoControlButton = 1, msoControlPopup = 10 }
-    public enum MsoButtonStyle { msoButtonAutomatic = 0, msoButtonIcon = 1, msoButtonCaption = 2, msoButtonIconAndCaption = 3 }
-    public enum MsoShapeType { msoAutoShape = 1, msoComment = 4, msoPicture = 13, msoTextBox = 17 }
-    public enum MsoDocProperties { msoPropertyTypeNumber = 1, msoPropertyTypeBoolean = 2, msoPropertyTypeDate = 3, msoPropertyTypeString = 4, msoPropertyTypeFloat = 5 }
+    public enum MsoButtonStyle { msoButtonCaption = 2 }
+    public enum MsoShapeType { msoComment = 4, msoTextBox = 17 }
 
     public delegate void _CommandBarButtonEvents_ClickEventHandler(CommandBarButton Ctrl, ref bool CancelDefault);
 
@@ -118,23 +117,18 @@ namespace Microsoft.Office.Core
         {
             Owner = owner;
             Visible = true;
-            Enabled = true;
         }
 
         internal CommandBars Owner { get; private set; }
         public string Caption { get; set; }
         public string Tag { get; set; }
-        public string TooltipText { get; set; }
         public bool Visible { get; set; }
-        public bool Enabled { get; set; }
-        public bool BeginGroup { get; set; }
     }
 
     public class _CommandBarButton : CommandBarControl
     {
         internal _CommandBarButton(CommandBars owner) : base(owner) { }
         public MsoButtonStyle Style { get; set; }
-        public int FaceId { get; set; }
     }
 
     public class CommandBarButton : _CommandBarButton

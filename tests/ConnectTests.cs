@@ -13,6 +13,7 @@ using System.Xml.Linq;
 using Extensibility;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
+using PelriRia.TabWizard;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 using R = RenreVex.Properties.Resources;
@@ -264,6 +265,110 @@ namespace RenreVex.Tests
             Assert.False(OtherThreadAcquiresDisconnectMutex());
 
             wiz.Close();
+            Assert.Equal(0, m_app.Workbooks.Count);
+            Assert.True(OtherThreadAcquiresDisconnectMutex());
+        }
+
+        static T FindIn<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>Runs run while a timer answers each modal dialog it opens, once: a file dialog
+        /// with the file path, the rule dialog with the rule "old" to "new"; any other is closed.</summary>
+        static void Answering(string path, Action run)
+        {
+            List<Form> seen = new List<Form>();
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !seen.Contains(f));
+                    if (modal == null) return;
+                    seen.Add(modal);
+                    if (modal is AddRuleDlg)
+                    {
+                        FindIn<ComboBox>(modal, "m_FindCombo").Text = "old";
+                        FindIn<ComboBox>(modal, "m_ReplaceCombo").Text = "new";
+                        FindIn<Button>(modal, "m_OK").PerformClick();
+                    }
+                    else if (modal.GetType().DeclaringType == typeof(CommonDialog))
+                    {
+                        // Mono's file dialog: the file name typed in its editable box, then Open.
+                        List<Control> all = new List<Control> { modal };
+                        for (int i = 0; i < all.Count; i++) all.AddRange(all[i].Controls.Cast<Control>());
+                        all.OfType<ComboBox>().Single(b => b.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                        ((Button)modal.AcceptButton).PerformClick();
+                    }
+                    else
+                        modal.Close();
+                };
+                timer.Start();
+                run();
+            }
+        }
+
+        /// <summary>Walks the wizard Connect has open, in search-and-replace mode with the backup box
+        /// as given, the book added through Add Book's file dialog and one rule added through Add
+        /// Rule, to Finish (call it inside Answering). Returns the results window Finish opens once its
+        /// search has ended.</summary>
+        static WorkDlg FinishWizard(bool backup)
+        {
+            SandRWizard wiz = OpenWizard();
+            Button next = wiz.Controls.OfType<WizardFooter>().Single().NextButton;
+            next.PerformClick();                                  // info -> mode
+            FindIn<CheckBox>(wiz, "m_MakeBakupCheck").Checked = backup;
+            next.PerformClick();                                  // mode -> sources
+            ((ToolStripSplitButton)FindIn<ToolStrip>(wiz, "m_SourcesToolStrip").Items["m_AddBook"]).PerformButtonClick();
+            next.PerformClick();                                  // sources -> rules
+            FindIn<ToolStrip>(wiz, "m_RulesToolStrip").Items["m_AddRule"].PerformClick();
+            next.PerformClick();                                  // rules -> finish
+            next.PerformClick();                                  // Finish
+            WorkDlg work = Application.OpenForms.OfType<WorkDlg>().Single();
+            Button replace = FindIn<Button>(work, "m_Replace");
+            for (DateTime end = DateTime.Now.AddSeconds(20); !replace.Enabled && DateTime.Now < end; )
+                Application.DoEvents();
+            Assert.True(replace.Enabled, "the search did not end");
+            return work;
+        }
+
+        [Fact]
+        public void ReplaceLeavesBackupWithOldContentBesideTheBookOnlyWhenAsked()
+        {
+            Attach(ext_ConnectMode.ext_cm_AfterStartup);
+            TestBooks.WithTrial(() =>
+            {
+                foreach (bool backup in new[] { true, false })
+                {
+                    string dir = TestBooks.NewFolder();
+                    string path = TestBooks.Write(dir, "b.xml", "<Sheet Name=\"S\"><Cell Ref=\"A1\" Text=\"old\"/></Sheet>");
+                    Press(Find(m_app.CommandBars[R.STR_CMD_BAR].Controls, R.STR_BTN_MAIN));
+                    // Close replaces the checked matches, answering the trial notice, and saves the book.
+                    Answering(path, () => FindIn<Button>(FinishWizard(backup), "m_Close").PerformClick());
+                    Assert.Contains("\"new\"", File.ReadAllText(path));
+                    string[] others = Directory.GetFiles(dir).Where(f => f != path).ToArray();
+                    if (backup)
+                    {
+                        Assert.StartsWith("b-bak-", Path.GetFileName(Assert.Single(others)));
+                        Assert.Contains("\"old\"", File.ReadAllText(others[0]));
+                    }
+                    else
+                        Assert.Empty(others);
+                }
+            });
+        }
+
+        [Fact]
+        public void StandaloneEndsWhenResultsWindowClosesClosingTheBookItOpened()
+        {
+            string path = TestBooks.Write(TestBooks.NewFolder(), "a.xml", "<Sheet Name=\"S\"><Cell Ref=\"A1\" Text=\"old\"/></Sheet>");
+            Attach(ext_ConnectMode.ext_cm_External);
+            WorkDlg work = null;
+            Answering(path, () => work = FinishWizard(false));
+            Assert.Equal(path, m_app.Workbooks.Cast<Excel.Workbook>().Single().FullName);
+            Assert.False(OtherThreadAcquiresDisconnectMutex());
+
+            work.Close();
             Assert.Equal(0, m_app.Workbooks.Count);
             Assert.True(OtherThreadAcquiresDisconnectMutex());
         }

@@ -936,7 +936,7 @@ namespace RenreVex
             book_item.SubItems.Add(sheet.Name);
 			if (range_info.RangeName != "")
 				book_item.SubItems.Add(range_info.RangeName);
-			book_item.Tag = (book_group.Tag as SrcToProcess).AddRangeOnSheet(sheet, range_info.Range);
+			book_item.Tag = new SrcToProcess.RangeOnSheet(book_group.Tag as SrcToProcess, sheet, range_info.Range);
 			book_item.Group = book_group;
 
             Utils.SetCulture2Original();

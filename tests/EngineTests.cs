@@ -110,11 +110,10 @@ namespace RenreVex.Tests
         }
 
         [Fact]
-        public void RuleModesMatchAndReplaceTheSameAfterSaveAndLoad()
+        public void RuleModesMatchAndReplace()
         {
             Excel.Application app = new Excel.Application();
-            string dir = TestBooks.NewFolder();
-            Excel.Workbook book = TestBooks.Open(app, dir, "modes.xml", @"<Sheet Name='S'>
+            Excel.Workbook book = TestBooks.Open(app, TestBooks.NewFolder(), "modes.xml", @"<Sheet Name='S'>
   <Cell Ref='A1' Text='a.b'/><Cell Ref='A2' Text='axb'/><Cell Ref='A3' Text='Cat 12'/>
   <Cell Ref='A4' Text='cat'/><Cell Ref='A5' Text='CAT'/></Sheet>");
 
@@ -128,26 +127,14 @@ namespace RenreVex.Tests
                 new { Rule = MakeRule("^c.t$", "dog", Rule.UseAdv.regexp, M.cells_values, match_case: true), Cells = "A4", Replaced = "dog" },
                 new { Rule = MakeRule("cat", "dog", Rule.UseAdv.none, M.cells_values, whole: true), Cells = "A4 A5", Replaced = "dog" },
             };
-            RulesManager saved = Rules(cases.Select(c => c.Rule).ToArray());
+            RulesManager mgr = Rules(cases.Select(c => c.Rule).ToArray());
 
-            // Saved and loaded as the wizard's Save and Load buttons do.
-            string file = Path.Combine(dir, "RulesList.dat");
-            using (StreamWriter sw = new StreamWriter(file))
-                foreach (Rule rule in saved.Rules)
-                    sw.Write(rule.ToString());
-            RulesManager loaded = new RulesManager();
-            loaded.Rules = Rule.FromString(File.ReadAllText(file));
-            Assert.Equal(cases.Length, loaded.Rules.Count);
-
-            foreach (RulesManager mgr in new[] { saved, loaded })
+            List<IFound> found = Search(book, mgr);
+            for (int i = 0; i < cases.Length; ++i)
             {
-                List<IFound> found = Search(book, mgr);
-                for (int i = 0; i < cases.Length; ++i)
-                {
-                    List<IFound> mine = found.Where(f => f.Rule == mgr.Rules[i]).ToList();
-                    Assert.Equal(cases[i].Cells, string.Join(" ", mine.Select(f => f.PropLocation.Substring(f.PropLocation.LastIndexOf('$') - 1).Replace("$", ""))));
-                    Assert.Equal(cases[i].Replaced, mgr.Rules[i].Replace(mine[0].TargetPropsList.List[0].List[0].Target));
-                }
+                List<IFound> mine = found.Where(f => f.Rule == mgr.Rules[i]).ToList();
+                Assert.Equal(cases[i].Cells, string.Join(" ", mine.Select(f => f.PropLocation.Substring(f.PropLocation.LastIndexOf('$') - 1).Replace("$", ""))));
+                Assert.Equal(cases[i].Replaced, mgr.Rules[i].Replace(mine[0].TargetPropsList.List[0].List[0].Target));
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PelriRia.Licensing;
@@ -41,6 +43,7 @@ namespace RenreVex.Tests
             return app.Workbooks.Open(Write(dir, name, body), false, false, Type.Missing, Type.Missing, Type.Missing,
                 Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
         }
+
         /// <summary>Runs run with a trial started through the licensing code, as replacing needs a
         /// licence; whatever licence was installed is put back afterwards.</summary>
         public static void WithTrial(Action run)
@@ -66,6 +69,37 @@ namespace RenreVex.Tests
                     if (old_start != null) key.SetValue(MlLicenseManager.REGVAL_TRIAL_START, old_start);
                     if (old_key != null) key.SetValue(MlLicenseManager.REGVAL_KEY, old_key);
                 }
+            }
+        }
+
+        /// <summary>While it lives, a rundll32.exe first on PATH (the help shim's runner) that writes its
+        /// arguments to a log, a line a run.</summary>
+        public sealed class FakeRundll32 : IDisposable
+        {
+            readonly string m_path = Environment.GetEnvironmentVariable("PATH");
+            readonly string m_log;
+
+            public FakeRundll32()
+            {
+                string bin = NewFolder();
+                string exe = Path.Combine(bin, "rundll32.exe");
+                File.WriteAllText(exe, "#!/bin/sh\necho \"$@\" >> \"$0.log\"\n");
+                Process.Start("chmod", "+x " + exe).WaitForExit();
+                m_log = exe + ".log";
+                Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + m_path);
+            }
+
+            /// <summary>The logged lines, once there are count of them or 5 seconds have passed.</summary>
+            public string[] Lines(int count)
+            {
+                for (int i = 0; i < 100 && (!File.Exists(m_log) || File.ReadAllLines(m_log).Length < count); i++)
+                    Thread.Sleep(50);
+                return File.Exists(m_log) ? File.ReadAllLines(m_log) : new string[0];
+            }
+
+            public void Dispose()
+            {
+                Environment.SetEnvironmentVariable("PATH", m_path);
             }
         }
     }

@@ -112,24 +112,10 @@ namespace RenreVex.Tests
             return c.Controls.Cast<Control>().Any(k => ListsBook(k, book));
         }
 
-        static string[] WaitForLines(string file, int count)
-        {
-            for (int i = 0; i < 100 && (!File.Exists(file) || File.ReadAllLines(file).Length < count); i++)
-                Thread.Sleep(50);
-            return File.ReadAllLines(file);
-        }
-
         [Fact]
         public void EachBarButtonReachesItsJob()
         {
-            // A rundll32.exe on PATH that writes its arguments to the file beside it.
-            string bin = TestBooks.NewFolder();
-            string rundll = Path.Combine(bin, "rundll32.exe");
-            File.WriteAllText(rundll, "#!/bin/sh\necho \"$@\" >> \"$0.log\"\n");
-            Process.Start("chmod", "+x " + rundll).WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
-            try
+            using (TestBooks.FakeRundll32 rundll = new TestBooks.FakeRundll32())
             {
                 Attach(ext_ConnectMode.ext_cm_AfterStartup);
                 CommandBar bar = m_app.CommandBars[R.STR_CMD_BAR];
@@ -154,14 +140,10 @@ namespace RenreVex.Tests
 
                 string shim = Path.GetDirectoryName(typeof(Connect).Assembly.Location) + "\\RenreVexShim.dll _ShowWnd@16 -n=RenreVex ";
                 Press(Find(help, R.STR_BTN_HELP));
-                Assert.Equal(shim, WaitForLines(rundll + ".log", 1)[0].Substring(0, shim.Length));
-                Assert.EndsWith("-t=" + (int)HelpTopicIdx.intro, WaitForLines(rundll + ".log", 1)[0]);
+                Assert.Equal(shim, rundll.Lines(1)[0].Substring(0, shim.Length));
+                Assert.EndsWith("-t=" + (int)HelpTopicIdx.intro, rundll.Lines(1)[0]);
                 Press(Find(help, R.STR_BTN_LICENSE));
-                Assert.EndsWith("-t=" + (int)HelpTopicIdx.license, WaitForLines(rundll + ".log", 2)[1]);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PATH", path);
+                Assert.EndsWith("-t=" + (int)HelpTopicIdx.license, rundll.Lines(2)[1]);
             }
         }
 

@@ -132,7 +132,8 @@ namespace RenreVex
 		}
 		
 		private int
-			m_checked_count = 0;
+			m_checked_count = 0,
+			m_processed = 0;		// items DoReplace went through in this window, for the trial limit
 
 		private bool
 			m_was_replaced = false,
@@ -449,10 +450,9 @@ namespace RenreVex
 				using(PleaseWaitDlg progress = new PleaseWaitDlg())
 				{
 					progress.Show(this, PleaseWaitDlg.ProcessType.replace);
-					int processed = 0;
-					int total = m_checked_count;
-					// GUI updating depends on this flag and race condition here results in intermittent
-					// disappearing of "Please wait" dialog; it is unlikely that 0 results in race :)
+					int total = m_processed + m_checked_count;
+					// Replacements made earlier in this window count too, so Close after Replace still
+					// offers to save the renamed books.
 					m_was_replaced = 0 < total;
 					// Only items showing the checked icon are processed. Items already replaced or
 					// failed show other icons and are passed over.
@@ -464,9 +464,10 @@ namespace RenreVex
 							// Trial limit: when the licence is Trial the warning is shown before
 							// item 1 and again every 10 processed items, with the licence re-read
 							// each time. If it is still Trial once 10 or more are done, the loop
-							// stops and Check All, Uncheck All and Replace stay disabled. For
-							// example, with 25 checked items only items 1 to 10 are replaced.
-							if (expired && processed % 10 == 0)
+							// stops and Check All, Uncheck All and Replace stay disabled. The
+							// count runs over the whole results window, Replace and Close alike:
+							// with 25 checked items only items 1 to 10 are replaced.
+							if (expired && m_processed % 10 == 0)
 							{
 								MessageBox.Show(this, RenreVex.Properties.Resources.STR_TRIAL_LIMIT_WARN, RenreVex.Properties.Resources.STR_MAIN_CAPT);
 								lic = Connect.GetLicense();
@@ -474,7 +475,7 @@ namespace RenreVex
 									throw new WOLicenseException();
 								expired = lic.LicenseType == LicenseType.Trial;
 								// forbid replacements if expired
-								if (expired && 10 <= processed)
+								if (expired && 10 <= m_processed)
 								{
 									replace_btns_enabled = false;
 									break;
@@ -507,7 +508,7 @@ namespace RenreVex
 								// stays, while the item leaves the checked count.
 								SetItemCheckState(item, false);
 								if(this.Visible)
-									progress.UpdateProgress(0, total, processed, SandRResItemType.replaced);
+									progress.UpdateProgress(0, total, m_processed, SandRResItemType.replaced);
 								// This pumps messages, so a close or cancel request can reach
 								// WorkDlg_FormClosing while the loop runs.
 								Application.DoEvents();
@@ -516,7 +517,7 @@ namespace RenreVex
 							{
 								Utils.ReportError(e);
 							}
-							++ processed;
+							++ m_processed;
 						}
 				}
 			}

@@ -4,6 +4,8 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Extensibility;
+using Microsoft.Office.Core;
 using Microsoft.Win32;
 using PelriRia.Licensing;
 using PelriRia.TabWizard;
@@ -90,7 +92,7 @@ namespace RenreVex.Tests
 
         /// <summary>
         /// Searches a book of `count` cells holding "old" in the results window and presses
-        /// Replace; returns how many cells were replaced.
+        /// Replace, then Close; returns how many cells were replaced.
         /// </summary>
         static int Replace(int count, Action<Form> handle)
         {
@@ -124,56 +126,126 @@ namespace RenreVex.Tests
                     for (DateTime end = DateTime.Now.AddMilliseconds(300); DateTime.Now < end; )
                         Application.DoEvents();
                     replace.PerformClick();
-                    dlg.Close();
+                    Find<Button>(dlg, "m_Close").PerformClick();
                 });
             Excel.Worksheet ws = (Excel.Worksheet)book.Sheets[1];
             return Enumerable.Range(1, count).Count(i => (string)ws.get_Range("A" + i, Type.Missing).Text == "new");
         }
 
+        /// <summary>The add-in as Excel loads it.</summary>
+        static Connect Attach(Excel.Application app)
+        {
+            Array custom = new object[0];
+            Connect c = new Connect();
+            c.OnConnection(app, ext_ConnectMode.ext_cm_AfterStartup, null, ref custom);
+            return c;
+        }
+
+        static void Detach(Connect c)
+        {
+            Array custom = new object[0];
+            c.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+        }
+
+        /// <summary>Presses About on the add-in's bar; returns the licence line About shows.</summary>
+        static string About(Excel.Application app)
+        {
+            // The help popup is the bar's second control, About its second item.
+            CommandBarControls help = ((CommandBarPopup)app.CommandBars[1].Controls[2]).Controls;
+            string shown = null;
+            WithModals(f => { shown = ((MyAbout)f).Controls["m_LicenseLabel"].Text; f.Close(); }, ((CommandBarButton)help[2]).Execute);
+            return shown;
+        }
+
+        /// <summary>The trial start date as the licence code stores it, `days` days ago.</summary>
+        static void TrialStarted(int days)
+        {
+            Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, MlLicenseManager.REGVAL_TRIAL_START,
+                DateTime.Today.AddDays(-days).ToString(MlLicenseManager.DATE_FORMAT, CultureInfo.InvariantCulture));
+        }
+
         [Fact]
         public void FirstReplacementShowsStartWizardWhoseTrialReplacesTen()
         {
+            // No language stored yet, and Excel's UI culture the invariant one, whose resources are Russian.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Constants.REGKEY_ROOT))
+                key.DeleteValue(Constants.REGVAL_LANGUAGE, false);
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+            Excel.Application app = new Excel.Application();
+            Connect c = Attach(app);
             int wizards = 0, notices = 0;
-            string chosen = null;
-            bool reopened_in_choice = false;
+            bool opened_in_russian = false, reopened_in_english = false;
             int replaced = Replace(12, f =>
             {
                 if (f is MyStartWizard)
                 {
-                    RadioButton en = Find<RadioButton>(f, "m_EnglishRadio"), ru = Find<RadioButton>(f, "m_RussianRadio");
+                    RadioButton en = Find<RadioButton>(f, "m_EnglishRadio");
                     if (++wizards == 1)
                     {
-                        // The other language closes the wizard, and GetLicense shows it again.
-                        chosen = en.Checked ? "ru" : "en";
-                        (en.Checked ? ru : en).Checked = true;
+                        // Choosing English closes the wizard, and GetLicense shows it again. It is
+                        // chosen from a timer of its own: WithModals' timer, which closes the notice
+                        // the choice brings, does not tick again until this tick ends.
+                        opened_in_russian = Find<RadioButton>(f, "m_RussianRadio").Checked;
+                        if (!opened_in_russian)
+                        {
+                            f.Close();      // choosing English would change nothing, and the wizard would wait
+                            return;
+                        }
+                        Timer choose = new Timer { Interval = 1 };
+                        choose.Tick += delegate { choose.Dispose(); en.Checked = true; };
+                        choose.Start();
                         return;
                     }
-                    reopened_in_choice = (chosen == "ru" ? ru : en).Checked;
+                    reopened_in_english = en.Checked;
                     Next(f, 4);
                 }
                 else
                 {
-                    ++notices;      // the trial limit notice, before item 1 and after item 10
+                    // The language notice, then the trial limit notice: before item 1, after
+                    // item 10, and at Close.
+                    ++notices;
                     f.Close();
                 }
             });
             Assert.Equal(2, wizards);
-            Assert.True(reopened_in_choice);
-            Assert.Equal(CultureInfo.CreateSpecificCulture(chosen).Name,
-                Utils.GetOptionFromRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, ""));
-            Assert.Equal(2, notices);
+            Assert.True(opened_in_russian);
+            Assert.True(reopened_in_english);
+            Assert.Equal(4, notices);
             Assert.Equal(10, replaced);
             MlLicense lic = MlLicenseManager.LoadLicense();
             Assert.Equal(LicenseType.Trial, lic.LicenseType);
             Assert.Equal(0, lic.ActivityDays);
+            // The next dialog comes in English, and English is stored for the next start.
+            Assert.Equal("Trial period: " + MlLicenseManager.TrialPeriod + " days left.", About(app));
+            Detach(c);
+            Assert.Equal("en-US", Utils.GetOptionFromRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, ""));
+        }
+
+        [Fact]
+        public void AboutShowsTheLicenceState()
+        {
+            Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, "en-US");
+            Excel.Application app = new Excel.Application();
+            Connect c = Attach(app);
+            try
+            {
+                Assert.Equal("No license is installed.", About(app));
+                TrialStarted(3);
+                Assert.Equal("Trial period: " + (MlLicenseManager.TrialPeriod - 3) + " days left.", About(app));
+                TrialStarted(MlLicenseManager.TrialPeriod + 1);
+                Assert.Equal("The trial period has ended.", About(app));
+            }
+            finally
+            {
+                Detach(c);
+            }
         }
 
         [Fact]
         public void ExpiredTrialGivesNoLicenseAndReplacesNothing()
         {
-            // The start date as the licence code stores it, one day past the trial period.
-            Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, MlLicenseManager.REGVAL_TRIAL_START,
-                DateTime.Today.AddDays(-MlLicenseManager.TrialPeriod - 1).ToString(MlLicenseManager.DATE_FORMAT, CultureInfo.InvariantCulture));
+            // One day past the trial period.
+            TrialStarted(MlLicenseManager.TrialPeriod + 1);
             int end_wizards = 0, others = 0;
             int replaced = Replace(1, f =>
             {
@@ -183,7 +255,8 @@ namespace RenreVex.Tests
                     ++others;
                 f.Close();
             });
-            Assert.Equal(1, end_wizards);
+            // Replace and Close each ask for the licence.
+            Assert.Equal(2, end_wizards);
             Assert.Equal(0, others);
             Assert.Equal(0, replaced);
             Assert.Equal(MlLicenseManager.TrialPeriod + 1, MlLicenseManager.LoadLicense().ActivityDays);

@@ -13,8 +13,8 @@ namespace PelriRia.TrialWizards
     /// The first-run wizard: language, program information, the trial's terms, and a last page
     /// where the user may choose to enter a key. Finish starts the trial, or registers the key
     /// (a refused key is reported and the wizard stays open with nothing installed). Choosing the
-    /// other language stores it, switches the UI culture, sets languageChanged and closes, so
-    /// the caller shows the wizard again in that language.
+    /// other language chooses it as the language menu does (Connect.DoLanguage), sets
+    /// languageChanged and closes, so the caller shows the wizard again in that language.
     /// </summary>
     public class StartWizard : WizardBase
     {
@@ -49,7 +49,8 @@ namespace PelriRia.TrialWizards
         public StartWizard()
         {
             InitializeComponent();
-            if (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "ru")
+            // The neutral resources are Russian: every UI culture but English shows them.
+            if (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName != "en")
                 m_RussianRadio.Checked = true;
             else
                 m_EnglishRadio.Checked = true;
@@ -63,10 +64,8 @@ namespace PelriRia.TrialWizards
             RadioButton radio = (RadioButton)sender;
             if (!radio.Checked)
                 return;
-            // Stored by culture name, as Connect stores and reads the language.
-            CultureInfo culture = CultureInfo.CreateSpecificCulture((radio == m_RussianRadio) ? "ru" : "en");
-            Utils.SetOptionToRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_LANGUAGE, culture.Name);
-            Utils.SetUICulture(culture);
+            // Connect keeps it for the later dialogs and stores it when it disconnects.
+            Connect.DoLanguage((radio == m_RussianRadio) ? "ru" : "en");
             languageChanged = true;
             Close();
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -257,8 +256,9 @@ namespace RenreVex.Tests
         }
 
         /// <summary>Runs run while a timer answers each modal dialog it opens, once: a file dialog
-        /// with the file path, the rule dialog with the rule "old" to "new"; any other is closed.</summary>
-        static void Answering(string path, Action run)
+        /// with the file path, the rule dialog with the rule "old" to "new", a warning with OK, the
+        /// renamed copies' question with the choice named copies and OK; any other is closed.</summary>
+        static void Answering(string path, Action run, string copies = null)
         {
             List<Form> seen = new List<Form>();
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -275,12 +275,12 @@ namespace RenreVex.Tests
                         FindIn<Button>(modal, "m_OK").PerformClick();
                     }
                     else if (modal.GetType().DeclaringType == typeof(CommonDialog))
+                        TestBooks.AnswerFileDialog(modal, path);
+                    else if (modal is InfoDlg || modal is SaveAndCloseDlg)
                     {
-                        // Mono's file dialog: the file name typed in its editable box, then Open.
-                        List<Control> all = new List<Control> { modal };
-                        for (int i = 0; i < all.Count; i++) all.AddRange(all[i].Controls.Cast<Control>());
-                        all.OfType<ComboBox>().Single(b => b.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                        ((Button)modal.AcceptButton).PerformClick();
+                        if (modal is SaveAndCloseDlg)
+                            FindIn<RadioButton>(modal, copies).Checked = true;
+                        FindIn<Button>(modal, "m_OK").PerformClick();
                     }
                     else
                         modal.Close();
@@ -336,6 +336,35 @@ namespace RenreVex.Tests
                     }
                     else
                         Assert.Empty(others);
+                }
+            });
+        }
+
+        [Fact]
+        public void RenamedCopyAsksAtCloseWhereTheReplacementGoes()
+        {
+            Attach(ext_ConnectMode.ext_cm_AfterStartup);
+            // A book of the same name is open, so the wizard opens a renamed copy of the file.
+            TestBooks.Open(m_app, TestBooks.NewFolder(), "b.xml", "<Sheet Name=\"S\"/>");
+            TestBooks.WithTrial(() =>
+            {
+                foreach (string copies in new[] { "m_UpdateOriginalRadio", "m_LeaveCopyRadio" })
+                {
+                    string dir = TestBooks.NewFolder();
+                    string path = TestBooks.Write(dir, "b.xml", "<Sheet Name=\"S\"><Cell Ref=\"A1\" Text=\"old\"/></Sheet>");
+                    Press(Find(m_app.CommandBars[R.STR_CMD_BAR].Controls, R.STR_BTN_MAIN));
+                    Answering(path, () =>
+                    {
+                        WorkDlg work = FinishWizard(false);
+                        FindIn<Button>(work, "m_Replace").PerformClick();
+                        FindIn<Button>(work, "m_Close").PerformClick();
+                    }, copies);
+                    // The copy is closed; the original holds the replacement, or, with the copies
+                    // kept, is left as it was and the copy beside it (a longer name) holds it.
+                    Assert.Equal(1, m_app.Workbooks.Count);
+                    string[] files = Directory.GetFiles(dir).OrderBy(f => f.Length).ToArray();
+                    Assert.Equal(copies == "m_LeaveCopyRadio" ? new[] { "old", "new" } : new[] { "new" },
+                        files.Select(f => File.ReadAllText(f).Contains("\"new\"") ? "new" : "old"));
                 }
             });
         }

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
-using Microsoft.Win32;
-using PelriRia.Licensing;
 using Excel = Microsoft.Office.Interop.Excel;
 using M = RenreVex.Rule.SearchForMask;
 using Timer = System.Windows.Forms.Timer;
@@ -138,107 +135,6 @@ namespace RenreVex.Tests
             }
         }
 
-        static string A1(string path)
-        {
-            Excel.Workbook book = ExcelHelper.OpenBook(new Excel.Application(), path, false, true);
-            return ((Excel.Worksheet)book.Sheets[1]).get_Range("A1", Type.Missing).Text;
-        }
-
-        /// <summary>answer: how SaveAndCloseDlg is answered when the book is a renamed copy; null
-        /// for a book opened as it is.</summary>
-        [Theory, InlineData(null), InlineData("m_UpdateOriginalRadio"), InlineData("m_LeaveCopyRadio")]
-        public void ReplacingInResultsWindowIsKeptInTheClosedBook(string answer)
-        {
-            // A trial started through the licensing code, whatever was installed put back after.
-            object old_start, old_key;
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Constants.REGKEY_ROOT))
-            {
-                old_start = key.GetValue(MlLicenseManager.REGVAL_TRIAL_START);
-                old_key = key.GetValue(MlLicenseManager.REGVAL_KEY);
-                key.DeleteValue(MlLicenseManager.REGVAL_TRIAL_START, false);
-                key.DeleteValue(MlLicenseManager.REGVAL_KEY, false);
-            }
-            Assert.True(MlLicenseManager.StartTrial());
-
-            Excel.Application app = new Excel.Application();
-            Connect connect = new Connect();
-            Array custom = new object[0];
-            // Closes the trial notice the replacement shows, and answers SaveAndCloseDlg.
-            bool offered = false;
-            Timer closer = new Timer { Interval = 200 };
-            closer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-                    if (f is SaveAndCloseDlg && !offered)
-                    {
-                        offered = true;
-                        ((RadioButton)f.Controls.Find(answer, true)[0]).Checked = true;
-                        ((Button)f.Controls.Find("m_OK", true)[0]).PerformClick();
-                    }
-                    else if (!(f is WorkDlg) && !(f is PleaseWaitDlg) && f.Modal)
-                        f.Close();
-            };
-            try
-            {
-                connect.OnConnection(app, Extensibility.ext_ConnectMode.ext_cm_AfterStartup, null, ref custom);
-                string path = TestBooks.Write(TestBooks.NewFolder(), "repl.xml",
-                    "<Sheet Name='S'><Cell Ref='A1' Text='old one'/><Cell Ref='B2' Text='keep'/></Sheet>");
-                string opened = path;
-                if (answer != null)
-                {
-                    // A book of the same name is open, so the wizard's "add book from disk" opens a
-                    // copy of the file under another name and maps the copy to the file.
-                    string other = TestBooks.Write(TestBooks.NewFolder(), "repl.xml", "<Sheet Name='S'/>");
-                    ExcelHelper.OpenBook(app, other, true, false);
-                    Connect.ProgramOpenBooks.Names.Add(other);
-                    Directory.CreateDirectory(Constants.RENAMED_BOOKS_PATH);
-                    Utils.GetUniqueFileName(Constants.RENAMED_BOOKS_PATH, "repl.xml", out opened);
-                    File.Copy(path, opened, true);
-                    Connect.RenamedBooks.Names.Add(opened, path);
-                }
-                // As the wizard opens a book from disk, and starts a run.
-                Excel.Workbook book = ExcelHelper.OpenBook(app, opened, true, false);
-                if (answer == null)
-                    Connect.ProgramOpenBooks.Names.Add(path);
-                Connect.RenamedBooks.UpdateOccurs = false;
-                connect.RulesMgr.Rules.Clear();
-                connect.RulesMgr.Rules.Add(MakeRule("old", "new", Rule.UseAdv.none, M.cells_values));
-
-                WorkDlg dlg = new WorkDlg(new SandREngine(app, new SyncEvents()), WholeBook(book, false), connect.RulesMgr, false, true);
-                dlg.WorkClosing += (WorkDlg.WorkClosingHandler)Delegate.CreateDelegate(typeof(WorkDlg.WorkClosingHandler), connect, "OnWorkClosing");
-                Button replace = (Button)dlg.Controls["m_Replace"];
-                closer.Start();
-                dlg.Show();
-                for (DateTime end = DateTime.Now.AddSeconds(20); !replace.Enabled && DateTime.Now < end; )
-                    Application.DoEvents();
-                Assert.True(replace.Enabled, "the search did not end");
-
-                replace.PerformClick();
-                Assert.Equal("new one", ((Excel.Worksheet)book.Sheets[1]).get_Range("A1", Type.Missing).Text);
-
-                ((Button)dlg.Controls["m_Close"]).PerformClick();
-                Assert.True(dlg.IsDisposed || !dlg.Visible);
-                Assert.Equal(0, app.Workbooks.Count);
-                Assert.Equal(answer != null, offered);
-                // The file holds the replacement; with the copies kept, it is left as it was and the
-                // copy beside it (a longer name) holds the replacement.
-                string[] files = Directory.GetFiles(Path.GetDirectoryName(path)).OrderBy(f => f.Length).ToArray();
-                Assert.Equal(answer == "m_LeaveCopyRadio" ? new[] { "old one", "new one" } : new[] { "new one" }, files.Select(A1));
-            }
-            finally
-            {
-                closer.Dispose();
-                Connect.ProgramOpenBooks.Names.Clear();
-                Connect.RenamedBooks.Names.Clear();
-                connect.OnDisconnection(Extensibility.ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Constants.REGKEY_ROOT))
-                {
-                    key.DeleteValue(MlLicenseManager.REGVAL_TRIAL_START, false);
-                    if (old_start != null) key.SetValue(MlLicenseManager.REGVAL_TRIAL_START, old_start);
-                    if (old_key != null) key.SetValue(MlLicenseManager.REGVAL_KEY, old_key);
-                }
-            }
-        }
 
         /// <summary>
         /// Shows a search-only results window as Connect does after the wizard and waits until its

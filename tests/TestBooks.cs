@@ -44,6 +44,13 @@ namespace RenreVex.Tests
                 Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
         }
 
+        /// <summary>Answers Mono's open or save file dialog: the path typed in its file name box, then its OK.</summary>
+        public static void AnswerFileDialog(Form dlg, string path)
+        {
+            dlg.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            ((Button)dlg.AcceptButton).PerformClick();
+        }
+
         /// <summary>Runs run with a trial started through the licensing code, as replacing needs a
         /// licence; whatever licence was installed is put back afterwards.</summary>
         public static void WithTrial(Action run)

@@ -215,11 +215,7 @@ namespace RenreVex.Tests
         /// <summary>Runs press, which opens a file dialog; the test answers it with path and presses its OK.</summary>
         static void FileDialog(Action press, string path)
         {
-            WithModal<Form>(press, dlg =>
-            {
-                dlg.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                ((Button)dlg.AcceptButton).PerformClick();
-            });
+            WithModal<Form>(press, dlg => TestBooks.AnswerFileDialog(dlg, path));
         }
 
         static object[] Options(Rule r)

@@ -39,8 +39,8 @@ namespace RenreVex
             m_sheet = sheet;
             m_range = range;
             // Sheet name in single quotes followed by the address in the book's application
-            // reference style. Example: 'Data'$A$1:$B$3 in A1 style.
-            m_range_name = "'" + sheet.Name + "'" + ExcelHelper.GetAddress(m_book.Application, range);
+            // reference style. Example: 'Data'!$A$1:$B$3 in A1 style.
+            m_range_name = "'" + sheet.Name + "'!" + ExcelHelper.GetAddress(m_book.Application, range);
         }
     }
 }

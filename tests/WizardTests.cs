@@ -141,7 +141,7 @@ namespace RenreVex.Tests
             PickRange(() => add_range.DropDownItems[book.FullName].PerformClick(), data.get_Range("B2:C3", Type.Missing));
             // Change: the row's old range gives way to the new one, the other row keeps its own.
             ListView sources_list = Find<ListView>(wiz, "m_SourcesList");
-            sources_list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text.EndsWith("$B$2:$C$3")).Selected = true;
+            sources_list.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "'Data'!$B$2:$C$3").Selected = true;
             PickRange(() => sources_bar.Items["m_ChangeRange"].PerformClick(), data.get_Range("D5", Type.Missing));
 
             next.PerformClick();                                  // sources -> rules
@@ -335,8 +335,12 @@ namespace RenreVex.Tests
                 entire.Checked = false;
                 Assert.Equal("$B$2:$C$3", ctrl.RangeText);
 
-                other.Activate();                                 // from the book side
+                entire.Checked = true;
+                other.Activate();                                 // from the book side: the box keeps the whole sheet
                 Assert.Same(other, ctrl.Sheet);
+                Assert.Equal(Properties.Resources.STR_ENTIRE_SHEET, ctrl.RangeText);
+                Assert.Same(other, ctrl.Range.Worksheet);
+                Assert.Equal(ExcelHelper.GetAddress(app, other.Cells), ExcelHelper.GetAddress(app, ctrl.Range));
             }
         }
     }

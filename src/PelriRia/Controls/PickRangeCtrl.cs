@@ -180,7 +180,8 @@ namespace PelriRia.Controls
                         break;
                     }
 
-                CheckSelection();
+                // With the whole-sheet box checked the range becomes the newly active sheet's cells.
+                EntireSheetCheck_CheckedChanged(m_EntireSheetCheck, EventArgs.Empty);
             }
             catch (Exception err)
             {

@@ -102,21 +102,29 @@ namespace RenreVex
 					ranges[i * 30 + 25], ranges[i * 30 + 26],
 					ranges[i * 30 + 27], ranges[i * 30 + 28],
 					ranges[i * 30 + 29]);
-                union_all = excel.Union(union_all, union, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
+                // The first chunk starts the running union: Union takes no null range.
+                union_all = union_all == null ? union : excel.Union(union_all, union, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
-            // 29 slots because the first argument of the final call is the running union. Slots
-            // not filled by the remainder stay Type.Missing.
+            // 29 slots because the first argument of the final call is the running union, or the
+            // first range when there was no full chunk. Slots not filled by the remainder stay
+            // Type.Missing.
             object[] left_ranges = new object[29] {
 				Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
 				Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                 Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing };
 
-            for (int j = 0; j < Remainder; j++)
+            int first = 0;
+            if (union_all == null)
+                union_all = ranges[first++];
+            for (int j = first; j < Remainder; j++)
             {
-                left_ranges[j] = ranges[i * 30 + j];
+                left_ranges[j - first] = ranges[i * 30 + j];
             }
+            // Nothing is left to join once the last range is in the running union.
+            if (Remainder == first)
+                return union_all;
 
             union_all = excel.Union(union_all, (Excel.Range)left_ranges[0],
 				left_ranges[1], left_ranges[2],

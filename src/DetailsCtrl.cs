@@ -326,10 +326,11 @@ namespace RenreVex
             // Item index n maps to bit (1 << n) of SearchType. The item order in the constructor
             // must therefore match Rule.SearchForMask. Each SetItemChecked here raises
             // SearchForList_ItemCheck, so the formulas/values exclusion also applies while
-            // loading.
-            int ct = m_SearchForList.Items.Count;
-            while (ct-- > 0)
-                m_SearchForList.SetItemChecked(ct, 0 != ((1 << ct) & (long)m_new_rule.SearchType));
+            // loading. That handler keeps the only checked item checked, so a second pass
+            // unchecks it once the rule's items are checked.
+            for (int pass = 0; pass < 2; pass++)
+                for (int ct = m_SearchForList.Items.Count; ct-- > 0; )
+                    m_SearchForList.SetItemChecked(ct, 0 != ((1 << ct) & (long)m_new_rule.SearchType));
 
             // UseAdvIdx is -1 for plain text, otherwise an index into m_UseCombo: 0 for regular
             // expressions, 1 for wildcards.
@@ -352,6 +353,8 @@ namespace RenreVex
 
             m_FindCombo.Text = m_new_rule.Target.ToString();
             m_ReplaceCombo.Text = m_new_rule.Value.ToString();
+            // The insert menus splice at the stored selection, which must lie within the new texts.
+            m_find_sel_start = m_find_sel_len = m_repl_sel_start = m_repl_sel_len = 0;
             m_FindCombo.Focus();
         } // LoadRule
 		
@@ -434,7 +437,7 @@ namespace RenreVex
                 } // for i
                 // Index 0 is checked for '(' here because the loop starts at 1. A leading "(?"
                 // opens a group but adds no capture.
-                if (find_what.Length > 2 && find_what[0] == '(') // begin
+                if (find_what.Length > 1 && find_what[0] == '(') // begin
                 {
                     ++parentheses_count;
                     if (find_what[1] != '?')
@@ -587,7 +590,7 @@ namespace RenreVex
                 insert = ">";
             else if (picked == RenreVex.Properties.Resources.STR_REGEX_LINE_BREAK)
             {
-                insert = "\n";
+                insert = "\\n";
                 caret_offset = 2;
             }
             else if (picked == RenreVex.Properties.Resources.STR_REGEX_ANY_IN_SET)

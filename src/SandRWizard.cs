@@ -718,6 +718,7 @@ namespace RenreVex
 				foreach (FileSystemInfo fileinfo in files)
 					DoAddBookByName(added_groups, fileinfo.FullName, true);
 			}
+			dlg.Dispose();
 			UpdateSourceList();
 		}
 
@@ -748,6 +749,7 @@ namespace RenreVex
 					}
 				}
 			}
+			dlg.Dispose();
 			return added_groups;
 		}
 
@@ -877,7 +879,10 @@ namespace RenreVex
 						file_name = new_file_name;
 					}
 					else
+					{
+						Utils.SetCulture2Original();
 						return null;
+					}
 				}
 			}
 
@@ -1445,7 +1450,7 @@ namespace RenreVex
 							if (ros == null)
 							{
 								src = new SrcToProcess( m_search_only, book, true);
-								foreach (Excel.Worksheet sheet in book.Sheets)
+								foreach (Excel.Worksheet sheet in book.Worksheets)
 								{
 									src.AddRangeOnSheet(sheet, sheet.UsedRange);
 								}
@@ -1459,7 +1464,7 @@ namespace RenreVex
 								}
 								catch (Exception e)
 								{
-									Utils.TraceError(e);
+									Utils.ReportError(e);
 								}
 							}
 						}

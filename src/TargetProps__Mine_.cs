@@ -53,9 +53,12 @@ namespace RenreVex
         // is applied, so the text that is replaced depends on that culture.
         if (org_str == null)
           org_str = (string)m_prop.Converter.ConvertTo(null, System.Threading.Thread.CurrentThread.CurrentCulture, v, typeof(string));
-        // The replaced string is written back as a string; the descriptor's SetValue decides
-        // whether the property accepts that.
-        m_prop.SetValue(o, rule.Replace(org_str));
+        // The replaced string is written back as a string where the property can hold one, and
+        // otherwise converted back to the property's type with the same culture.
+        object new_val = rule.Replace(org_str);
+        if (!m_prop.PropertyType.IsAssignableFrom(typeof(string)))
+          new_val = m_prop.Converter.ConvertFrom(null, System.Threading.Thread.CurrentThread.CurrentCulture, new_val);
+        m_prop.SetValue(o, new_val);
       }
       catch (Exception ex)
       {

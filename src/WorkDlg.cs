@@ -96,11 +96,14 @@ namespace RenreVex
 					renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedNormal);
 					renderer.DrawBackground(g, new Rectangle(16, 1, 16, 16));
 
+					System.Drawing.Imaging.ImageAttributes attrs = new System.Drawing.Imaging.ImageAttributes();
 					g.DrawImage(global::RenreVex.Properties.Resources.BMP_STATES,
 						new Rectangle(32, 1, 32, 16),
 						32, 0, 32, 16,
 						GraphicsUnit.Pixel,
-						new System.Drawing.Imaging.ImageAttributes());
+						attrs);
+					attrs.Dispose();
+					g.Dispose();
 				}
 
 				state_images.Images.AddStrip(state_img);

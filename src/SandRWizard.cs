@@ -959,8 +959,7 @@ namespace RenreVex
 			if (added_groups.Count == 0)
 				return;
 			// Add Range opens a single file, so at most one group is returned.
-			ListViewGroup sel = added_groups[0];
-			DoSelectRange(sel, ModifyRangeMode.add);
+			DoSelectRange(added_groups[0], ModifyRangeMode.add);
 		}
 
 		private void Sources_ChangeRange_Click(object sender, EventArgs e)

@@ -226,7 +226,7 @@ namespace RenreVex
 				if (!m_search_only)
 					DoReplace();
 				if (Connect.RenamedBooks.Names.Count > 0 && m_was_replaced && !m_search_only)
-					using (SaveAndCloseDlg dlg = new SaveAndCloseDlg(((excel::_Application)m_engine.ExcelApp).Workbooks, m_search_only))
+					using (SaveAndCloseDlg dlg = new SaveAndCloseDlg(m_engine.ExcelApp.Workbooks, m_search_only))
 						dlg.ShowDialog();
 				this.DialogResult = DialogResult.OK;
 				// The position is saved only when the dialog closes with OK.
@@ -319,8 +319,8 @@ namespace RenreVex
 			m_engine.FoundItems.Clear();
 			
 			Utils.SetCulture4Excel();
-			((excel::_Application)m_engine.ExcelApp).ScreenUpdating = false;
-			((excel::_Application)m_engine.ExcelApp).Visible = false;
+			m_engine.ExcelApp.ScreenUpdating = false;
+			m_engine.ExcelApp.Visible = false;
 				
 			DisableBeforeStart();
 			
@@ -369,9 +369,9 @@ namespace RenreVex
 			// Cancel, which is acted on just below.
 			m_engine.SyncEvents.CompletedEvent.Set();
 
-			((excel::_Application)m_engine.ExcelApp).Visible = true;
+			m_engine.ExcelApp.Visible = true;
 
-			((excel::_Application)m_engine.ExcelApp).ScreenUpdating = true;
+			m_engine.ExcelApp.ScreenUpdating = true;
 			Utils.SetCulture2Original();
 
 			// The user asked to close during the search, and the earlier close was refused.

@@ -870,7 +870,7 @@ namespace RenreVex
                 SandREngine engine = m_dlg.m_engine;
                 int
                     first_item_unprocessed = 0,         // first item to process at the next wave
-                    first_props_eunprocessed = 0,
+                    first_props_unprocessed = 0,
                     first_info_unprocessed = 0;
                 try
                 {
@@ -897,7 +897,7 @@ namespace RenreVex
                             {
                                 IFound found_item = found_items[current_item];
                                 List<TargetProps> props_list = found_item.TargetPropsList.List;
-                                for (int props_count = props_list.Count, current_props = first_props_eunprocessed;
+                                for (int props_count = props_list.Count, current_props = first_props_unprocessed;
                                     current_props < props_count;
                                     ++current_props)
                                 {
@@ -942,7 +942,7 @@ namespace RenreVex
                                             // after info 2 of props 1 of item 5 resumes at item 5,
                                             // props 1, info 3.
                                             first_item_unprocessed = current_item;
-                                            first_props_eunprocessed = current_props;
+                                            first_props_unprocessed = current_props;
                                             first_info_unprocessed = current_info + 1;
                                             goto unlock;
                                         }

@@ -385,7 +385,7 @@ namespace RenreVex
         private void OnLanguageClick(Office.CommandBarButton ctrl, ref bool cancel_def)
         {
             // The button's Tag holds the language code passed to DoLanguage.
-            DoLanguage(((Office._CommandBarButton)ctrl).Tag);
+            DoLanguage(ctrl.Tag);
         }
 
         /// <summary>

@@ -125,8 +125,8 @@ namespace RenreVex
             s_help_cmd_line_args = String.Format("\"{0}\\{1}Shim.dll\" _ShowWnd@16 \"-n={1}\" \"-k={2}\" \"-v={3}\" -t=",
                 our_folder,
                 our_name,
-                @"Software\PelriRia Ltd\SandR4Excel",
-                IMGID_LANGUAGE
+                Constants.REGKEY_ROOT,
+                Constants.REGVAL_LANGUAGE
             );
         }
         #endregion

@@ -83,7 +83,7 @@ namespace RenreVex
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "AddRuleDlg";
-            this.Load += new System.EventHandler(this.DetailsDlg_Load);
+            this.Load += new System.EventHandler(this.AddRuleDlg_Load);
             this.ResumeLayout(false);
 
 		}
@@ -98,7 +98,7 @@ namespace RenreVex
 			m_DetailsCtrl.SetSearchModeView(search_only);
 		}
 
-		private void DetailsDlg_Load(object sender, System.EventArgs e)
+		private void AddRuleDlg_Load(object sender, System.EventArgs e)
 		{
 			m_DetailsCtrl.LoadRule(m_def_rule);
 			// With no stored position, the dialog is centred on its parent.

@@ -328,7 +328,7 @@ namespace RenreVex {
         /// <param name="text"></param>
         /// <returns></returns>
         public static List<Rule> FromString(string text) {
-			List<Rule> xmls = new List<Rule>();
+			List<Rule> rules = new List<Rule>();
 			// Each rule is a "." line followed by exactly four "KEY=value" lines; the keys are not
 			// checked, so groups 1 to 4 are taken by position as FIND, REPL, SFOR and OTHR, the
 			// order ToString writes them.
@@ -354,11 +354,11 @@ namespace RenreVex {
 					// wildcard rule means what it meant when saved.
 					rule.Target.InterpretAs(rule.UseAdvIdx);
 					rule.Value.InterpretAs(rule.UseAdvIdx);
-					xmls.Add(rule);
+					rules.Add(rule);
 				}
 
 			}
-			return xmls;
+			return rules;
 		}
     }
 

@@ -721,9 +721,8 @@ namespace RenreVex {
 					using (RegistryKey app_regkey = Registry.CurrentUser.CreateSubKey(regkey, RegistryKeyPermissionCheck.ReadWriteSubTree)) {
 						System.Drawing.Point location = wnd.Location;
 						System.Drawing.Size size = wnd.Size;
-						// Writes the same names as REGVAL_X and REGVAL_Y that Load reads.
-						app_regkey.SetValue("X", location.X, RegistryValueKind.DWord);
-						app_regkey.SetValue("Y", location.Y, RegistryValueKind.DWord);
+						app_regkey.SetValue(REGVAL_X, location.X, RegistryValueKind.DWord);
+						app_regkey.SetValue(REGVAL_Y, location.Y, RegistryValueKind.DWord);
 						app_regkey.SetValue(REGVAL_WIDTH, size.Width, RegistryValueKind.DWord);
 						app_regkey.SetValue(REGVAL_HEIGHT, size.Height, RegistryValueKind.DWord);
 					}

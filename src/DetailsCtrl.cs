@@ -334,7 +334,7 @@ namespace RenreVex
 
             // UseAdvIdx is -1 for plain text, otherwise an index into m_UseCombo: 0 for regular
             // expressions, 1 for wildcards.
-            if (m_new_rule.UseAdvIdx != -1)
+            if (m_new_rule.UseAdvIdx != (int)Rule.UseAdv.none)
             {
                 m_UseCheck.Checked = true;
                 m_UseCombo.SelectedIndex = m_new_rule.UseAdvIdx;
@@ -391,7 +391,7 @@ namespace RenreVex
             }
             else
             {
-                m_new_rule.UseAdvIdx = -1;
+                m_new_rule.UseAdvIdx = (int)Rule.UseAdv.none;
             } // else if
 
             // Set the Find & Replace strings (target & value)
@@ -408,7 +408,7 @@ namespace RenreVex
             // These checks only warn: the rule is saved and returned either way. They run on the
             // text after InterpretAs, and only when advanced matching is on and the registry
             // option under REGKEY_ROOT is nonzero (default 1).
-            if (m_new_rule.UseAdvIdx != -1
+            if (m_new_rule.UseAdvIdx != (int)Rule.UseAdv.none
                 && Utils.GetOptionFromRegistry(REGKEY_ROOT, REGVAL_TAGGED_WARNING, 1) != 0)
             {
                 string find_what = m_new_rule.Target.ToString();

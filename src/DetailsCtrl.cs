@@ -376,7 +376,7 @@ namespace RenreVex
             m_new_rule.MatchWholeWord = m_MatchContentCheck.Checked;
 
             // Configure S&R options for range
-            for (int ct = 11; ct-- > 0; /**/)
+            for (int ct = (int)Rule.SearchFor.count; ct-- > 0; /**/)
             {
                 if (false == m_SearchForList.GetItemChecked(ct))
                     m_new_rule.SearchType &= ~(Rule.SearchForMask)(1 << ct);

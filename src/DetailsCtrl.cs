@@ -744,7 +744,7 @@ namespace RenreVex
             // ItemCheck fires before the state changes, so CheckedItems still holds the old set.
             // Unchecking while the count is 1 would leave nothing checked, so the change is
             // reverted.
-            if (0 == (int)e.NewValue
+            if (CheckState.Unchecked == e.NewValue
                 && 1 == m_SearchForList.CheckedItems.Count)
             {
                 // a user can't un-click the last element checked:

@@ -16,7 +16,7 @@ namespace RenreVex
         /// </summary>
         public static string GetAddress(Excel.Application excel, Excel.Range range)
         {
-            String SheetName = ((Excel.Worksheet)range.Worksheet).Name;
+            String SheetName = range.Worksheet.Name;
             string Address = range.get_Address(Type.Missing, Type.Missing, excel.ReferenceStyle, Type.Missing, Type.Missing);
             return Address;
         }

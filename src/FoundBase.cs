@@ -138,7 +138,7 @@ namespace RenreVex
     /// The sheet is taken from the cell, so the location becomes for example '...Sheet1'!$A$1.
     /// </summary>
     public FoundCellBase(Rule rule, Excel._Workbook book, Excel.Range cell, TargetPropsList target_props)
-      : base(rule, book, (Excel._Worksheet)cell.Worksheet, target_props)
+      : base(rule, book, cell.Worksheet, target_props)
     {
       m_cell = cell;
       m_prop_location += "!" + ExcelHelper.GetAddress(book.Application, m_cell);

@@ -38,8 +38,8 @@ namespace RenreVex
       RangeOnSheet range_on_sheet;
       // A second range for a sheet already listed is unioned into the existing entry rather than
       // added as a duplicate key, which SortedList.Add would reject.
-      if (m_ranges.TryGetValue(((Excel._Worksheet)sheet).Name, out range_on_sheet))
-        range_on_sheet.Range = ExcelHelper.Union((Excel._Application)m_excel, range_on_sheet.Range, range);
+      if (m_ranges.TryGetValue(sheet.Name, out range_on_sheet))
+        range_on_sheet.Range = ExcelHelper.Union(m_excel, range_on_sheet.Range, range);
       else
       {
         range_on_sheet = new RangeOnSheet(this, sheet, range);

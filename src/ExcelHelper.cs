@@ -17,8 +17,7 @@ namespace RenreVex
         public static string GetAddress(Excel.Application excel, Excel.Range range)
         {
             String SheetName = range.Worksheet.Name;
-            string Address = range.get_Address(Type.Missing, Type.Missing, excel.ReferenceStyle, Type.Missing, Type.Missing);
-            return Address;
+            return range.get_Address(Type.Missing, Type.Missing, excel.ReferenceStyle, Type.Missing, Type.Missing);
         }
         /// <summary>
         /// Ask user to pick a range
@@ -54,9 +53,8 @@ namespace RenreVex
         {
             // Only UpdateLinks and ReadOnly are set by position; every other Open argument keeps
             // Excel's default.
-            Excel.Workbook wb = excel.Workbooks.Open(file_name, update_links, read_only, Type.Missing, Type.Missing
+            return excel.Workbooks.Open(file_name, update_links, read_only, Type.Missing, Type.Missing
                 , Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            return wb;
         }
         public static Excel.Range Intersect(Excel._Application excel, Excel.Range range1, Excel.Range range2)
         {

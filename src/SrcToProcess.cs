@@ -132,8 +132,7 @@ namespace RenreVex
           try
           {
             // if sheet was disconnected this will raise COM disconnected exception
-            int idx = m_sheet.Index;
-            m_sheet_idx = idx;
+            m_sheet_idx = m_sheet.Index;
           }
           catch (Exception ex)
           {

@@ -101,7 +101,7 @@ namespace RenreVex
         //
         public class FindInFormula : FindBase
         {
-            protected static PropertyDescriptor s_prop = FoundCellBase.AllProps.Find("FormulaLocal", false);
+            protected static PropertyDescriptor s_prop = FoundCellBase.AllProps.Find(PROP, false);
             const string PROP = "FormulaLocal";
 
             public FindInFormula(SandREngine engine, Rule rule)

@@ -27,7 +27,7 @@ namespace RenreVex
                 if (!visited.Add(((long)cell.Row << 32) | (uint)cell.Column))
                     continue;
 
-                object content = (processor.CellType == CellType.formula) ? (object)cell.FormulaLocal : (object)cell.Text;
+                object content = (processor.CellType == CellType.formula) ? cell.FormulaLocal : cell.Text;
                 if (null == content || content.ToString().Length == 0)
                     continue;
 

@@ -867,7 +867,7 @@ namespace RenreVex
 				{
 					if (rename_if_same_is_open &&
 						Utils.ShowWarning(this, Properties.Resources.STR_WARN_COPY_OPENED,
-							"Software\\PelriRia Ltd\\SandR4Excel", "CopyOpen", true, HelpTopicIdx.renamed_copy) == 
+							Constants.REGKEY_ROOT, Constants.REGVAL_COPY_OPENED, true, HelpTopicIdx.renamed_copy) == 
 							DialogResult.OK)
 					{
 						string new_file_name = string.Empty;

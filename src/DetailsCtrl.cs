@@ -13,14 +13,8 @@ namespace RenreVex
 	/// </summary>
 	public class DetailsCtrl : UserControl
 	{
-        /// <summary>
-        /// REGKEY_ROOT also holds the option that turns the regex group warnings in SaveRule on or
-        /// off.
-        /// </summary>
-        private const string REGKEY_ROOT = @"Software\PelriRia Ltd\SandR4Excel";
-        private const string REGVAL_TAGGED_WARNING = "TaggedRXWarning";
         private const string SUBKEY = "DetailsCtrl";
-        public const string REGKEY = REGKEY_ROOT + @"\" + SUBKEY; // where our user's preferences are stored
+        public const string REGKEY = Constants.REGKEY_ROOT + @"\" + SUBKEY; // where our user's preferences are stored
 
         /// <summary>
         /// This value lives under REGKEY and goes with the formulas/values exclusion warning.
@@ -407,9 +401,9 @@ namespace RenreVex
             #region Warnings Concerning Diaper Like Rules
             // These checks only warn: the rule is saved and returned either way. They run on the
             // text after InterpretAs, and only when advanced matching is on and the registry
-            // option under REGKEY_ROOT is nonzero (default 1).
+            // option under Constants.REGKEY_ROOT is nonzero (default 1).
             if (m_new_rule.UseAdvIdx != (int)Rule.UseAdv.none
-                && Utils.GetOptionFromRegistry(REGKEY_ROOT, REGVAL_TAGGED_WARNING, 1) != 0)
+                && Utils.GetOptionFromRegistry(Constants.REGKEY_ROOT, Constants.REGVAL_REGEX_TAGGED, 1) != 0)
             {
                 string find_what = m_new_rule.Target.ToString();
                 int max_tags_founds = 0;
@@ -456,7 +450,7 @@ namespace RenreVex
                 if (parentheses_count != 0 || find_what.Length == 1 && (find_what[0] == '(' || find_what[0] == ')'))
                 {
                     Utils.ShowWarning(ParentForm, RenreVex.Properties.Resources.STR_WARN_REGEX_BRACES,
-                        REGKEY_ROOT, REGVAL_TAGGED_WARNING, true);
+                        Constants.REGKEY_ROOT, Constants.REGVAL_REGEX_TAGGED, true);
                 } // if
 
                 // This matches "$" followed by 1 to 10 digits in the replacement. The highest
@@ -476,7 +470,7 @@ namespace RenreVex
                 if (max_tags_founds < max_tags_requested)
                 {
                     Utils.ShowWarning(ParentForm, RenreVex.Properties.Resources.STR_WARN_REGEX_TAGGED,
-                         REGKEY_ROOT, REGVAL_TAGGED_WARNING, true);
+                         Constants.REGKEY_ROOT, Constants.REGVAL_REGEX_TAGGED, true);
                 } // if
             } // if
             #endregion Warnings Concerning Diaper Like Rules

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
-using excel = Microsoft.Office.Interop.Excel;
 
 using PelriRia.Licensing;
 
@@ -204,7 +203,7 @@ namespace RenreVex
 						item.SubItems.RemoveAt(3);		// Mono's list view draws column i from SubItems[i]
 				}
 			}
-			m_engine.FoundItems.Clear();			// to free memory used by excel::Ranges
+			m_engine.FoundItems.Clear();			// to free memory used by Excel ranges
 			return false;
 		}
 
